@@ -1,0 +1,8 @@
+using Garvetra.Unity.Controllers;
+using UnityEngine;
+
+/// <summary>
+/// Marker component: EntityFadeIn leaves sprites on this object unfaded.
+/// </summary>
+public class EntityViewSkipFadeIn : MonoBehaviour {
+}

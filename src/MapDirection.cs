@@ -1,0 +1,12 @@
+/*
+ * The four map directions, listed clockwise starting from up.
+ */
+using UnityEngine;
+
+public enum MapDirection
+{
+	UP,
+	RIGHT,
+	DOWN,
+	LEFT
+}
