@@ -1,13 +1,10 @@
 using Garvetra.Unity;
-using Garvetra.Unity.Flow;
 using Garvetra.Unity.Localization;
 using DG.Tweening;
 using GameData_ns;
 using IAP;
 using System;
-using TouchScript.Examples.Manipulation;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UnityEngine.UI;
 
 /// <summary>
@@ -55,13 +52,13 @@ public class BuyDiamondsDialog : DialogBase
     {
         base.Awake();
 
-        this.FirstBuyCost.text = PurchaseStore.Instance.GetLocalizedPrice("com.ahoygames.diamonds5000");
-        this.SecondBuyCost.text = PurchaseStore.Instance.GetLocalizedPrice("com.ahoygames.diamonds1000");
-        this.ThirdBuyCost.text = PurchaseStore.Instance.GetLocalizedPrice("com.ahoygames.diamonds200");
+        this.FirstBuyCost.text = PurchaseStore.Instance.GetLocalizedPrice(PurchaseStore.Item_Diamonds5000);
+        this.SecondBuyCost.text = PurchaseStore.Instance.GetLocalizedPrice(PurchaseStore.Item_Diamonds1000);
+        this.ThirdBuyCost.text = PurchaseStore.Instance.GetLocalizedPrice(PurchaseStore.Item_Diamonds200);
 
-        this.FirstBuyDiamonds.text = PurchaseStore.Instance.GetDiamonds("com.ahoygames.diamonds5000").ToString();
-        this.SecondBuyDiamonds.text = PurchaseStore.Instance.GetDiamonds("com.ahoygames.diamonds1000").ToString();
-        this.ThirdBuyDiamonds.text = PurchaseStore.Instance.GetDiamonds("com.ahoygames.diamonds200").ToString();
+        this.FirstBuyDiamonds.text = PurchaseStore.Instance.GetDiamonds(PurchaseStore.Item_Diamonds5000).ToString();
+        this.SecondBuyDiamonds.text = PurchaseStore.Instance.GetDiamonds(PurchaseStore.Item_Diamonds1000).ToString();
+        this.ThirdBuyDiamonds.text = PurchaseStore.Instance.GetDiamonds(PurchaseStore.Item_Diamonds200).ToString();
         
 
         // Both subscriptions are removed in OnDestroy; without that the singletons would keep
@@ -107,15 +104,15 @@ public class BuyDiamondsDialog : DialogBase
     {
         // Item ids must match the ones used in Awake and the UI_ methods, or a completed purchase
         // plays no animation.
-        if (itemId == "com.ahoygames.diamonds5000")
+        if (itemId == PurchaseStore.Item_Diamonds5000)
         {
             SpawnDiamondsFromGameToUI(purchasedDiamonds, button1, null, 2f);
         }
-        else if (itemId == "com.ahoygames.diamonds1000")
+        else if (itemId == PurchaseStore.Item_Diamonds1000)
         {
             SpawnDiamondsFromGameToUI(purchasedDiamonds, button2, null, 2f);
         }
-        else if (itemId == "com.ahoygames.diamonds200")
+        else if (itemId == PurchaseStore.Item_Diamonds200)
         {
             SpawnDiamondsFromGameToUI(purchasedDiamonds, button3, null, 2f);
         }
@@ -128,7 +125,7 @@ public class BuyDiamondsDialog : DialogBase
             return;
         }
 
-        string itemId = "com.ahoygames.diamonds5000";
+        string itemId = PurchaseStore.Item_Diamonds5000;
         PurchaseStore.Instance.Purchase(itemId);
     }
 
@@ -139,7 +136,7 @@ public class BuyDiamondsDialog : DialogBase
             return;
         }
 
-        string itemId = "com.ahoygames.diamonds1000";
+        string itemId = PurchaseStore.Item_Diamonds1000;
         PurchaseStore.Instance.Purchase(itemId);
     }
 
@@ -150,7 +147,7 @@ public class BuyDiamondsDialog : DialogBase
             return;
         }
 
-        string itemId = "com.ahoygames.diamonds200";
+        string itemId = PurchaseStore.Item_Diamonds200;
         PurchaseStore.Instance.Purchase(itemId);
     }
 

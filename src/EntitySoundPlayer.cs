@@ -1,6 +1,5 @@
 using UnityEngine;
 using Garvetra.Unity.Audio;
-using Garvetra.Unity.Controllers;
 
 public class  EntitySoundPlayer : IEntitySoundPlayer
 {

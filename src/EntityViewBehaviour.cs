@@ -1,7 +1,6 @@
 using EntityTypes;
 using Garvetra.Unity.Audio;
 using UnityEngine;
-using Garvetra.Unity.Controllers;
 
 /// <summary>
 /// Base for entity view components; the entity, grid tool and sound player are injected by setters.

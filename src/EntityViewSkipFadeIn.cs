@@ -1,4 +1,3 @@
-using Garvetra.Unity.Controllers;
 using UnityEngine;
 
 /// <summary>

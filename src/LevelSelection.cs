@@ -4,7 +4,6 @@ using System.Linq;
 using Garvetra.Unity;
 using UnityEngine;
 using UnityEngine.Events;
-using Schema;
 using UnityEngine.UI;
 
 using TouchScript.Gestures;
@@ -18,7 +17,6 @@ using Online;
 using TouchScript;
 using System.Linq.Expressions;
 using Leaderboard_ns;
-using Garvetra.Unity.Unimodule;
 using UniRx;
 
 public class LevelSelection : MonoBehaviour

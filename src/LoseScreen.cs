@@ -1,4 +1,3 @@
-using Garvetra.MaterialDesign;
 using Garvetra.Unity;
 
 using System.Collections;

@@ -34,7 +34,7 @@ public static class MapDirectionExtensions
     /// y, and beyond that LEFT. Exactly 45 degrees goes to RIGHT. (1, 1) gives RIGHT; (-1, 1) is
     /// 135 degrees and gives UP.
     /// </summary>
-    public static MapDirection Parse(Vector2 dir)
+    public static MapDirection Parse(this Vector2 dir)
     {
         float angle = Vector2.Angle(Vector2.right, dir);
         if(angle<=45f)

@@ -10,7 +10,6 @@ using System;
 
 using GameData_ns;
 using Garvetra.Unity.SceneTransition;
-using Garvetra.MaterialDesign;
 
 /// <summary>
 /// Mini-game win screen: slides the panel in, counts diamonds up from tempDiamonds to the earned

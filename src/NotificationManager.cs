@@ -3,7 +3,6 @@ using Garvetra.Unity;
 using Garvetra.Unity.Localization;
 using System.Collections.Generic;
 using Language = Garvetra.Unity.Localization.Translator;
-using Util = Garvetra.Unity.Util;
 
 public class NotificationManager : GarvetraBehaviourSingleton<NotificationManager>
 {

@@ -7,7 +7,6 @@ using GameData_ns;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Garvetra.MaterialDesign;
 
 /// <summary>
 /// Pause dialog showing diamonds and energy, kept current through GameDataService change events,

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Promises;
 using UnityEngine.UI;
 using System;
 using Garvetra;

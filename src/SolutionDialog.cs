@@ -1,5 +1,4 @@
 using UnityEngine;
-using Promises;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;

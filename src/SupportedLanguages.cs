@@ -28,14 +28,13 @@ public static class SupportedLanguages
     /// </summary>
     public static string ToLanguageString(SystemLanguage sl)
     {
-        // Spanish is in Languages but is not mapped here, so a Spanish device falls back to the
-        // default.
         if (sl == SystemLanguage.English) return SupportedLanguages.English;
         if (sl == SystemLanguage.Polish) return SupportedLanguages.Polish;
         if (sl == SystemLanguage.Turkish) return SupportedLanguages.Turkish;
         if (sl == SystemLanguage.Russian) return SupportedLanguages.Russian;
         if (sl == SystemLanguage.Japanese) return SupportedLanguages.Japanese;
         if (sl == SystemLanguage.German) return SupportedLanguages.German;
+        if (sl == SystemLanguage.Spanish) return SupportedLanguages.Spanish;
         if (sl == SystemLanguage.French) return SupportedLanguages.French;
         if (sl == SystemLanguage.Italian) return SupportedLanguages.Italian;
         if (sl == SystemLanguage.Korean) return SupportedLanguages.Korean;

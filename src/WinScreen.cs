@@ -162,6 +162,11 @@ public class WinScreen : Garvetra.Unity.GarvetraBehaviour
         RunNextFrame(() =>
         {
             transform.localScale = cachedScale;
+            // The badge drops in and the ribbon rises back to where they are laid out.
+            _badgePanelInitPos = BadgePanel.anchoredPosition;
+            BadgePanel.anchoredPosition += new Vector2(0, BadgePanel.rect.height * 0.8f);
+            _ribbonPanelInitPos = RibbonPanel.anchoredPosition;
+            RibbonPanel.anchoredPosition += new Vector2(0, -RibbonPanel.rect.height * 0.5f);
             // The sequence is created paused and only played once the ribbon tween finishes.
             _countingSequence = DOTween.Sequence().Pause();
 
@@ -169,8 +174,8 @@ public class WinScreen : Garvetra.Unity.GarvetraBehaviour
             // second.
             DOTween.To(() => StarIcon.color, v => StarIcon.color = v, stars == 0 ? new Color(1,1,1,0.15f) : new Color(1, 1, 1, 1), 1);
             DOTween.To(() => DiamondsIcon.color, v => DiamondsIcon.color = v, diamonds == 0 ? new Color(1, 1, 1, 0.15f) : new Color(1, 1, 1, 1), 1);
-            DOTween.To(() => MovesIcon.color, v => MovesIcon.color = v, 0 == 0 ? new Color(1, 1, 1, 0.15f) : new Color(1, 1, 1, 1), 1);
-            DOTween.To(() => TimeIcon.color, v => TimeIcon.color = v, 0 == 0 ? new Color(1, 1, 1, 0.15f) : new Color(1, 1, 1, 1), 1);
+            DOTween.To(() => MovesIcon.color, v => MovesIcon.color = v, moves == 0 ? new Color(1, 1, 1, 0.15f) : new Color(1, 1, 1, 1), 1);
+            DOTween.To(() => TimeIcon.color, v => TimeIcon.color = v, time == 0 ? new Color(1, 1, 1, 0.15f) : new Color(1, 1, 1, 1), 1);
 
             DOTween.To(() => tempStars, v =>
             {

@@ -29,7 +29,7 @@ namespace EntityTypes {
 				}
 
 				if (MapHelper.HasSteppedTrough(pos, entity) && entity.Alive) {
-					entity.Attack(this, EntityTypes.AttackType.FIRE);
+					entity.Attack(this, AttackType.FIRE);
 					// Rounding leaves the burnt entity on whole tile coordinates.
 					entity.Position = entity.Position.Round();
 				}

@@ -46,7 +46,7 @@ namespace EntityTypes {
                     // Only entities at rest are shocked: unmoved since last frame, or with no move
                     // vector.
                     if ((entity.Position == entity.PositionPrev || !entity.MoveVector.HasValue) && entity.Alive) {
-                        entity.Attack(this, EntityTypes.AttackType.ELECTRICITY);
+                        entity.Attack(this, AttackType.ELECTRICITY);
                         // OnAttack fires only when the shock can actually hurt the target.
                         if (entity.IsVulnurable(AttackType.ELECTRICITY) && OnAttack != null) {
                             OnAttack();

@@ -213,6 +213,7 @@ namespace EntityTypes {
 				if (KeepMoving) {
 					teleportComp.TeleportExit(() => {
 						entity.MoveVector = moveVector;
+						rollingComp.DisableRolling = false;
 						isTeleporting = false;
 					});
 				} else {

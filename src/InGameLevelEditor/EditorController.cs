@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using Garvetra;
 using Garvetra.Unity.Extensions;
-using Garvetra.Extensions;
 using Garvetra.ObjectCloneExtension;
 using System.Diagnostics.Contracts;
 using Garvetra.Unity;

@@ -95,7 +95,7 @@ namespace Online.API
                 }
                 else if(ex is TimeoutException) return true;
                 return false;
-            }, 2, TimeSpan.FromSeconds(5));
+            }, 2, TimeSpan.FromSeconds(5), Scheduler.MainThread);
 
             return observable;
         }

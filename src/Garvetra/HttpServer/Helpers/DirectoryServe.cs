@@ -3,7 +3,6 @@ using System.CodeDom;
 using System.IO;
 using System.Net.Sockets;
 using Garvetra.HttpServer.Mux;
-using MiniJSON;
 using UnityEngine;
 
 namespace Garvetra.HttpServer.Helpers
@@ -28,7 +27,7 @@ namespace Garvetra.HttpServer.Helpers
             if (request.Path == "/" || request.Path == string.Empty)
             {
                 // Return plain list of files
-                string[] files = Directory.GetFiles(path, "*", SearchOption.AllDirectories);
+                string[] files = Directory.Exists(path) ? Directory.GetFiles(path, "*", SearchOption.AllDirectories) : new string[0];
                 string dataStr = string.Empty;
                 for (int i = 0; i < files.Length; i++)
                 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Garvetra.HttpServer.Mux;
-using MiniJSON;
 using UnityEngine;
 
 /// <summary>

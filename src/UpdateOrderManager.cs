@@ -1,0 +1,12 @@
+/*
+ * Hidden singleton created at start-up and kept across scenes.
+ */
+using Garvetra.Unity;
+
+public class UpdateOrderManager : GarvetraBehaviourSingleton<UpdateOrderManager>
+{
+	void Awake()
+	{
+		hideInEditor();
+	}
+}
