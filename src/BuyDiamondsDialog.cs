@@ -52,13 +52,13 @@ public class BuyDiamondsDialog : DialogBase
     {
         base.Awake();
 
-        this.FirstBuyCost.text = PurchaseStore.Instance.GetLocalizedPrice(PurchaseStore.Item_Diamonds5000);
-        this.SecondBuyCost.text = PurchaseStore.Instance.GetLocalizedPrice(PurchaseStore.Item_Diamonds1000);
-        this.ThirdBuyCost.text = PurchaseStore.Instance.GetLocalizedPrice(PurchaseStore.Item_Diamonds200);
+        this.FirstBuyCost.text = PurchaseStore.Instance.GetLocalizedPrice("com.ahoygames.diamonds5000");
+        this.SecondBuyCost.text = PurchaseStore.Instance.GetLocalizedPrice("com.ahoygames.diamonds1000");
+        this.ThirdBuyCost.text = PurchaseStore.Instance.GetLocalizedPrice("com.ahoygames.diamonds200");
 
-        this.FirstBuyDiamonds.text = PurchaseStore.Instance.GetDiamonds(PurchaseStore.Item_Diamonds5000).ToString();
-        this.SecondBuyDiamonds.text = PurchaseStore.Instance.GetDiamonds(PurchaseStore.Item_Diamonds1000).ToString();
-        this.ThirdBuyDiamonds.text = PurchaseStore.Instance.GetDiamonds(PurchaseStore.Item_Diamonds200).ToString();
+        this.FirstBuyDiamonds.text = PurchaseStore.Instance.GetDiamonds("com.ahoygames.diamonds5000").ToString();
+        this.SecondBuyDiamonds.text = PurchaseStore.Instance.GetDiamonds("com.ahoygames.diamonds1000").ToString();
+        this.ThirdBuyDiamonds.text = PurchaseStore.Instance.GetDiamonds("com.ahoygames.diamonds200").ToString();
         
 
         // Both subscriptions are removed in OnDestroy; without that the singletons would keep
@@ -104,15 +104,15 @@ public class BuyDiamondsDialog : DialogBase
     {
         // Item ids must match the ones used in Awake and the UI_ methods, or a completed purchase
         // plays no animation.
-        if (itemId == PurchaseStore.Item_Diamonds5000)
+        if (itemId == "com.ahoygames.diamonds5000")
         {
             SpawnDiamondsFromGameToUI(purchasedDiamonds, button1, null, 2f);
         }
-        else if (itemId == PurchaseStore.Item_Diamonds1000)
+        else if (itemId == "com.ahoygames.diamonds1000")
         {
             SpawnDiamondsFromGameToUI(purchasedDiamonds, button2, null, 2f);
         }
-        else if (itemId == PurchaseStore.Item_Diamonds200)
+        else if (itemId == "com.ahoygames.diamonds200")
         {
             SpawnDiamondsFromGameToUI(purchasedDiamonds, button3, null, 2f);
         }
@@ -125,7 +125,7 @@ public class BuyDiamondsDialog : DialogBase
             return;
         }
 
-        string itemId = PurchaseStore.Item_Diamonds5000;
+        string itemId = "com.ahoygames.diamonds5000";
         PurchaseStore.Instance.Purchase(itemId);
     }
 
@@ -136,7 +136,7 @@ public class BuyDiamondsDialog : DialogBase
             return;
         }
 
-        string itemId = PurchaseStore.Item_Diamonds1000;
+        string itemId = "com.ahoygames.diamonds1000";
         PurchaseStore.Instance.Purchase(itemId);
     }
 
@@ -147,7 +147,7 @@ public class BuyDiamondsDialog : DialogBase
             return;
         }
 
-        string itemId = PurchaseStore.Item_Diamonds200;
+        string itemId = "com.ahoygames.diamonds200";
         PurchaseStore.Instance.Purchase(itemId);
     }
 

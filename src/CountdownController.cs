@@ -21,4 +21,31 @@ public class CountdownController : MonoBehaviour {
 
         text.enabled = false;
     }
+
+    /// <summary>
+    /// Shows 3, 2, 1, a second each with the first sound, then plays the second sound, hides the
+    /// text and calls OnCountdownCompleted.
+    /// </summary>
+    public void Begin()
+    {
+        StartCoroutine(countdown());
+    }
+
+    System.Collections.IEnumerator countdown()
+    {
+        var text = GetComponent<Text>();
+        text.enabled = true;
+        for (int i = 3; i > 0; i--)
+        {
+            text.text = i.ToString();
+            if (Audio_Countdown1 != null)
+                Audio_Countdown1.Play();
+            yield return new WaitForSeconds(1f);
+        }
+        if (Audio_Countdown2 != null)
+            Audio_Countdown2.Play();
+        text.enabled = false;
+        if (OnCountdownCompleted != null)
+            OnCountdownCompleted();
+    }
 }

@@ -70,9 +70,6 @@ public class GameController : GarvetraBehaviour
         get { return levelManager; }
     }
 
-    public int MoveCount { get { return moveCount; } }
-    public int DiamondCount { get { return diamondCount; } }
-    public int StarCount { get { return starCount; } }
     public float GamePlayTime { get { return gamePlayTime; } }
 
     #region Monobehaviour
@@ -324,12 +321,11 @@ public class GameController : GarvetraBehaviour
     }
 
     /// <summary>
-    /// The game stops while the minigame runs; the diamonds it yields count for the level (its
-    /// score info counts an average reward per minigame starter).
+    /// The game stops once the minigame is loaded and until it is done; the diamonds it yields
+    /// count for the level (its score info counts an average reward per minigame starter).
     /// </summary>
     void character_OnCollectedMinigame(Entity entity)
     {
-        paused = true;
         (entity as EntityTypes.MinigameStarter).StartMiniGame((MiniGameResult result) =>
         {
             diamondCount += result.DiamondsCollected;
@@ -337,6 +333,7 @@ public class GameController : GarvetraBehaviour
             paused = false;
         }).Subscribe((MiniGameBase minigame) =>
         {
+            paused = true;
             minigame.Display();
         });
     }

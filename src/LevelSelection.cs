@@ -15,6 +15,7 @@ using GameData_ns;
 using DG.Tweening;
 using Online;
 using TouchScript;
+using TouchScript.Layers;
 using System.Linq.Expressions;
 using Leaderboard_ns;
 using UniRx;

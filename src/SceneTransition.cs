@@ -150,7 +150,7 @@ public static class SceneTransition {
 			LoadScene("Game",unloadResources);
 		}
 	}
-	public static void LoadScene(string name, bool unloadResources = true)
+	public static void LoadScene(string name, bool unloadResources = true, bool showLoadingIndicator = false)
 	{
 		LoadScene(name, 
 		          () => new GameTransitionType(assetCache.material, assetCache.transitionCanvasPrefab, FadeType.IN), 

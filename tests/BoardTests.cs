@@ -85,33 +85,56 @@ class BoardRun
 	public static bool Reset()
 	{
 		EngineStandIn.Reset();
-		// The host's board prefabs, when the host is built alongside; otherwise plain maps only.
+		// The host's board prefabs when the host is built alongside, otherwise plain ones.
 		Type prefabs = Type.GetType("Host.Setup.BoardPrefabs, Host");
 		if (prefabs != null)
 			prefabs.GetMethod("Register").Invoke(null, null);
 		else
-			RegisterPlainMap();
+			RegisterPlainPrefabs();
 		// The factory table is static and holds the prefabs it loaded; each test starts afresh.
 		typeof(LevelInstantiator).GetField("factories", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		return prefabs != null;
 	}
 
-	static void RegisterPlainMap()
+	/// <summary>
+	/// Without the host: maps with their grid markers, and every element as one quad (the views that
+	/// need more parts then fail to start and the model runs without them).
+	/// </summary>
+	static void RegisterPlainPrefabs()
 	{
-		EngineStandIn.RegisterPrefab("GameMap/gameMechanicsDialog", () =>
+		foreach (var map in new[] { ("gameMechanicsDialog", 5, 5), ("size0", 6, 9), ("size1", 8, 12), ("size2", 10, 15), ("size3", 12, 18) })
 		{
-			var go = new GameObject("map");
-			go.AddComponent<GridToolSize>().GridWidth = 5;
-			go.GetComponent<GridToolSize>().GridHeight = 5;
-			var markers = new GameObject("GridMarkers");
-			markers.transform.SetParent(go.transform, false);
-			var bl = new GameObject("GridMarkerBottomLeft");
-			bl.transform.SetParent(markers.transform, false);
-			var tr = new GameObject("GridMarkerTopRight");
-			tr.transform.SetParent(markers.transform, false);
-			tr.transform.localPosition = new Vector3(4, 4, 0);
-			return go;
-		});
+			EngineStandIn.RegisterPrefab("GameMap/" + map.Item1, () =>
+			{
+				var go = new GameObject(map.Item1);
+				var size = go.AddComponent<GridToolSize>();
+				size.GridWidth = map.Item2;
+				size.GridHeight = map.Item3;
+				Child(Child(go, "GridMarkers"), "GridMarkerBottomLeft");
+				Child(go.transform.Find("GridMarkers").gameObject, "GridMarkerTopRight").transform.localPosition = new Vector3(map.Item2 - 1, map.Item3 - 1, 0);
+				return go;
+			});
+		}
+		foreach (string name in new[] { "rock_1", "rock_2", "rock_3", "rock_4", "diamond", "fire", "pipe_up_right", "pipe_down_left", "pipe_up_left",
+			"pipe_down_right", "teleportInstant", "teleport", "tunnel", "sticky", "diamondCrapper", "minigamestarter", "star", "target",
+			"barrel", "jellyfish", "character" })
+		{
+			EngineStandIn.RegisterPrefab("GameElements/" + name, () =>
+			{
+				var go = new GameObject(name);
+				var quad = Child(go, "sprite");
+				quad.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[4], colors32 = new Color32[4], triangles = new[] { 0, 1, 2, 0, 2, 3 } };
+				quad.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+				return go;
+			});
+		}
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		return go;
 	}
 }
 
@@ -313,7 +336,7 @@ public class BoardTests
 		Assert.Single(run.All<Diamond>());
 		Assert.Equal(new Vector2(2, 2), run.All<Diamond>()[0].Position);
 		run.Step(600);
-		var crapper = run.All<DiamondCrapper>().Single();
+		Assert.True(new MapPosition(run.All<DiamondCrapper>().Single().Position).InBounds(5, 5));
 		Assert.True(run.All<Diamond>().Count >= 2);
 		Assert.All(run.All<Diamond>(), d => Assert.True(new MapPosition(d.Position).InBounds(5, 5)));
 	}

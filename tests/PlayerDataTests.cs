@@ -32,7 +32,6 @@ public class PlayerDataTests
 		var store = Garvetra.DataStoreService.DataStoreService.Get(Path.Combine(Application.persistentDataPath, "garvetraGame.bin"));
 		store.SetValue("GameData", saved.SerializeJSON().ToString());
 		store.Save();
-		GameInitialize.InitializeTranslator();
 		ConfigurationOptions.Set(ConfigurationOptions.NOTIFICATIONS, true);
 		AndroidScheduledNotifications.Notifications.Scheduled.Clear();
 

@@ -24,20 +24,16 @@ namespace GameData_ns
 		const string key_GameData = "GameData";
 
 		static GameDataService instance;
-		static bool applicationQuitting = false;
 
 		GameData data;
 		GameDataReadOnly dataReadOnly;
 
 		public event Action<DataChangedReason> OnDataChanged;
 
-		/// <summary>
-		/// Created and loaded on first use and kept across scene loads; null while the application
-		/// quits.
-		/// </summary>
+		/// <summary>Created and loaded on first use and kept across scene loads.</summary>
 		public static GameDataService Instance {
 			get {
-				if (instance == null && !applicationQuitting) {
+				if (instance == null) {
 					GameObject go = new GameObject(typeof(GameDataService).Name);
 					DontDestroyOnLoad(go);
 					instance = go.AddComponent<GameDataService>();
@@ -72,11 +68,6 @@ namespace GameData_ns
 		{
 			// Listeners subscribe in their Awake/Start; INIT tells them the data is in place.
 			raise(DataChangedReason.INIT);
-		}
-
-		void OnApplicationQuit()
-		{
-			applicationQuitting = true;
 		}
 
 		#endregion

@@ -9,9 +9,9 @@ namespace IAP
 {
     public class PurchaseStore
     {
-        public const string Item_Diamonds200 = "com.telnovio.diamonds200";
-        public const string Item_Diamonds1000 = "com.telnovio.diamonds1000";
-        public const string Item_Diamonds5000 = "com.telnovio.diamonds5000";
+        public const string Item_Diamonds200 = "com.ahoygames.diamonds200";
+        public const string Item_Diamonds1000 = "com.ahoygames.diamonds1000";
+        public const string Item_Diamonds5000 = "com.ahoygames.diamonds5000";
 
         IReceiptVerificator receiptVerificator;
         static PurchaseStore m_Instance;

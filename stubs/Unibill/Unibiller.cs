@@ -14,9 +14,9 @@ public static class Unibiller
 {
 	/// <summary>Stand-in inventory (the plug-in reads it from its configuration).</summary>
 	public static readonly List<PurchasableItem> Items = new List<PurchasableItem> {
-		new PurchasableItem("com.telnovio.diamonds200"),
-		new PurchasableItem("com.telnovio.diamonds1000"),
-		new PurchasableItem("com.telnovio.diamonds5000")
+		new PurchasableItem("com.ahoygames.diamonds200"),
+		new PurchasableItem("com.ahoygames.diamonds1000"),
+		new PurchasableItem("com.ahoygames.diamonds5000")
 	};
 
 	public static event Action<UnibillState> onBillerReady;

@@ -737,12 +737,14 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			for (int pass = 0; pass < 3 && s_Objects.Count > 0; pass++)
+			// A fresh start, as a new process would have: objects are dropped without messages,
+			// so singletons are made anew; the scene and prefab registries are kept.
+			foreach (Component c in s_Components) c.m_Destroyed = true;
+			foreach (GameObject go in s_Objects)
 			{
-				foreach (Transform root in Roots.ToArray())
-					if (!root.m_GameObject.m_Destroyed) DestroyNow(root.m_GameObject);
-				foreach (GameObject go in s_Objects.ToArray())
-					if (!go.m_Destroyed) DestroyNow(go);
+				foreach (Component c in go.m_Components) c.m_Destroyed = true;
+				go.m_Destroyed = true;
+				go.m_InScene = false;
 			}
 			s_Objects.Clear();
 			Roots.Clear();
@@ -755,9 +757,6 @@ namespace UnityEngine
 			lock (s_QueueLock) s_MainThread = new List<Action>();
 			s_PendingLoads.Clear();
 			s_PendingAdditive.Clear();
-			s_Scenes.Clear();
-			s_SceneOrder.Clear();
-			s_Prefabs.Clear();
 			s_Assets.Clear();
 			s_CurrentScene = "";
 			QuitRequested = false;

@@ -4,6 +4,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	public enum SendMessageOptions
+	{
+		RequireReceiver = 0,
+		DontRequireReceiver = 1
+	}
+
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> m_Components = new List<Component>();
@@ -246,6 +252,21 @@ namespace UnityEngine
 		}
 
 		// ---- messages ----
+
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			CheckAlive();
+			bool found = false;
+			foreach (Component c in m_Components.ToArray())
+				if (c is MonoBehaviour && !c.m_Destroyed)
+					found |= EngineStandIn.SendMessageTo(c, methodName, value);
+			if (!found && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
 
 		// ---- find ----
 

@@ -99,13 +99,18 @@ namespace UnityEngine
 				}
 
 			foreach (var pair in now)
-				if (!s_Overlaps.Contains(pair))
+				if (!Has(s_Overlaps, pair))
 					Send(pair, "OnTriggerEnter2D");
 			foreach (var pair in s_Overlaps)
-				if (!now.Contains(pair) && pair.Key != null && pair.Value != null)
+				if (!Has(now, pair))
 					Send(pair, "OnTriggerExit2D");
 			s_Overlaps.Clear();
 			s_Overlaps.UnionWith(now);
+		}
+
+		static bool Has(HashSet<KeyValuePair<Collider2D, Collider2D>> set, KeyValuePair<Collider2D, Collider2D> pair)
+		{
+			return set.Contains(pair) || set.Contains(new KeyValuePair<Collider2D, Collider2D>(pair.Value, pair.Key));
 		}
 
 		static void Send(KeyValuePair<Collider2D, Collider2D> pair, string message)

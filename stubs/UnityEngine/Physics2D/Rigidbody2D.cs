@@ -48,8 +48,6 @@ namespace UnityEngine
 
 		static Rigidbody2D() { Physics2D.EnsureHooked(); }
 
-		void Awake() { Physics2D.EnsureHooked(); }
-
 		internal void Step(float dt)
 		{
 			if (isKinematic || m_Sleeping)

@@ -14,7 +14,7 @@ namespace UnityEngine
 		public Color color;
 	}
 
-	/// <summary>Lays text out in the stand-in's fixed metrics (no glyphs are drawn).</summary>
+	/// <summary>No glyphs are laid out; Text's preferred size comes from the fixed metrics below.</summary>
 	public sealed class TextGenerator
 	{
 		public bool Populate(string str, TextGenerationSettings settings)
