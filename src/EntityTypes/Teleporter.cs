@@ -217,8 +217,7 @@ namespace EntityTypes {
 						isTeleporting = false;
 					});
 				} else {
-					// DisableRolling is reset only on this branch; with KeepMoving the saved move
-					// vector is restored instead.
+					// Without KeepMoving the entity stops at the exit.
 					if (rollingComp != null) {
 						rollingComp.StopMoving(true, true);
 					}

@@ -1,8 +1,8 @@
 /*
- * Stand-in for the Heyzap SDK's ad classes HZInterstitialAd, HZVideoAd and HZIncentivizedAd
- * (namespace Heyzap). Not rebuilt: an ad is always available; Fetch reports "available" on the
- * next frame; Show plays the ad over the next frames, telling the display listener "show", then
- * (rewarded ads only) "incentivized_result_complete", then "hide", one a frame.
+ * Stand-in for the Heyzap SDK's ad classes HZInterstitialAd and HZIncentivizedAd (namespace
+ * Heyzap). Not rebuilt: an ad is always available; a rewarded ad's Fetch reports "available" on the
+ * next frame, and its Show plays the ad over the next frames, telling the display listener "show",
+ * "incentivized_result_complete", then "hide", one a frame.
  */
 using System.Collections;
 using UnityEngine;
@@ -11,18 +11,8 @@ namespace Heyzap
 {
 	public static class HZInterstitialAd
 	{
-		public delegate void AdDisplayListener(string state, string tag);
-
-		static AdDisplayListener listener;
-
-		public static void SetDisplayListener(AdDisplayListener displayListener)
-		{
-			listener = displayListener;
-		}
-
 		public static void Fetch(string tag = null)
 		{
-			HZAdPlayer.Play(tag, (s, t) => { if (listener != null) listener(s, t); }, "available");
 		}
 
 		public static bool IsAvailable(string tag = null)
@@ -32,34 +22,7 @@ namespace Heyzap
 
 		public static void Show(string tag = null)
 		{
-			HZAdPlayer.Play(tag, (s, t) => { if (listener != null) listener(s, t); }, "show", "hide");
-		}
-	}
-
-	public static class HZVideoAd
-	{
-		public delegate void AdDisplayListener(string state, string tag);
-
-		static AdDisplayListener listener;
-
-		public static void SetDisplayListener(AdDisplayListener displayListener)
-		{
-			listener = displayListener;
-		}
-
-		public static void Fetch(string tag = null)
-		{
-			HZAdPlayer.Play(tag, (s, t) => { if (listener != null) listener(s, t); }, "available");
-		}
-
-		public static bool IsAvailable(string tag = null)
-		{
-			return true;
-		}
-
-		public static void Show(string tag = null)
-		{
-			HZAdPlayer.Play(tag, (s, t) => { if (listener != null) listener(s, t); }, "show", "hide");
+			Debug.Log("Heyzap stand-in: interstitial ad shown");
 		}
 	}
 
