@@ -81,60 +81,12 @@ class BoardRun
 		return list.OfType<T>().Where(e => e.Alive && !e.IsDestroyed).ToList();
 	}
 
-	/// <summary>True when the host's prefabs (with the views' parts) are in use.</summary>
-	public static bool Reset()
+	public static void Reset()
 	{
 		EngineStandIn.Reset();
-		// The host's board prefabs when the host is built alongside, otherwise plain ones.
-		Type prefabs = Type.GetType("Host.Setup.BoardPrefabs, Host");
-		if (prefabs != null)
-			prefabs.GetMethod("Register").Invoke(null, null);
-		else
-			RegisterPlainPrefabs();
+		Host.Setup.BoardPrefabs.Register();
 		// The factory table is static and holds the prefabs it loaded; each test starts afresh.
 		typeof(LevelInstantiator).GetField("factories", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		return prefabs != null;
-	}
-
-	/// <summary>
-	/// Without the host: maps with their grid markers, and every element as one quad (the views that
-	/// need more parts then fail to start and the model runs without them).
-	/// </summary>
-	static void RegisterPlainPrefabs()
-	{
-		foreach (var map in new[] { ("gameMechanicsDialog", 5, 5), ("size0", 6, 9), ("size1", 8, 12), ("size2", 10, 15), ("size3", 12, 18) })
-		{
-			EngineStandIn.RegisterPrefab("GameMap/" + map.Item1, () =>
-			{
-				var go = new GameObject(map.Item1);
-				var size = go.AddComponent<GridToolSize>();
-				size.GridWidth = map.Item2;
-				size.GridHeight = map.Item3;
-				Child(Child(go, "GridMarkers"), "GridMarkerBottomLeft");
-				Child(go.transform.Find("GridMarkers").gameObject, "GridMarkerTopRight").transform.localPosition = new Vector3(map.Item2 - 1, map.Item3 - 1, 0);
-				return go;
-			});
-		}
-		foreach (string name in new[] { "rock_1", "rock_2", "rock_3", "rock_4", "diamond", "fire", "pipe_up_right", "pipe_down_left", "pipe_up_left",
-			"pipe_down_right", "teleportInstant", "teleport", "tunnel", "sticky", "diamondCrapper", "minigamestarter", "star", "target",
-			"barrel", "jellyfish", "character" })
-		{
-			EngineStandIn.RegisterPrefab("GameElements/" + name, () =>
-			{
-				var go = new GameObject(name);
-				var quad = Child(go, "sprite");
-				quad.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[4], colors32 = new Color32[4], triangles = new[] { 0, 1, 2, 0, 2, 3 } };
-				quad.AddComponent<MeshRenderer>().sharedMaterial = new Material();
-				return go;
-			});
-		}
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		var go = new GameObject(name);
-		go.transform.SetParent(parent.transform, false);
-		return go;
 	}
 }
 
@@ -154,7 +106,7 @@ public class BoardTests
 	{
 		for (int n = 1; n <= 4; n++)
 		{
-			bool hostPrefabs = BoardRun.Reset();
+			BoardRun.Reset();
 			var errors = new List<string>();
 			Action<LogType, string> log = (t, m) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(m); };
 			EngineStandIn.LogMessage += log;
@@ -175,8 +127,7 @@ public class BoardTests
 					return run.Wins > 0 || run.Deaths.Count > 0;
 				}, 40f);
 				Assert.True(won && run.Wins == 1, "level " + n + " not won; deaths: " + string.Join(",", run.Deaths));
-				if (hostPrefabs)
-					Assert.Empty(errors);
+				Assert.Empty(errors);
 			}
 			finally
 			{

@@ -33,9 +33,7 @@ public class GameSceneTests
 		GameAudioMixerGroupsData mixer = GameAudioMixerGroupsData.Instance;
 		mixer.MasterMixer = mixer.MusicMixer = mixer.SFXMixer = new UnityEngine.Audio.AudioMixer();
 		mixer.SnapshotGame = mixer.MasterMixer.FindSnapshot("Game");
-		RegisterMap("GameMap/size1", 8, 12);
-		RegisterMap("GameMap/gameMechanicsDialog", 5, 5);
-		EngineStandIn.RegisterPrefab("GameElements/character", CharacterPrefab);
+		Host.Setup.BoardPrefabs.Register();
 		EngineStandIn.RegisterPrefab("IconSpawnerCanvas", () =>
 		{
 			GameObject canvas = Ui(null, "IconSpawnerCanvas");
@@ -154,6 +152,32 @@ public class GameSceneTests
 		Assert.Equal(new[] { AttackType.FALLOFF }, deaths);
 		Assert.NotSame(first, dialog.Player.character);
 		Assert.Equal(new Vector2(0, 2), dialog.Player.character.Position);
+	}
+
+	[Fact]
+	public void EveryTutorialDialog_PlaysItsDemoBoard()
+	{
+		GameObject prefab = EngineStandIn.BuildAsset(DialogPrefab<GameMechanicsPlayer, GameMechanicsDialog>);
+		foreach (string level in new[] { "3", "5", "9", "13", "16", "19", "27", "29", "34" })
+		{
+			GameMechanicsDialog dialog = GameMechanicsDialogControllerBase.CreateGameMechanicsDialog(prefab.transform, level);
+			dialog.SetCameras(NewCamera("Camera UI"));
+			dialog.FadeIn();
+			// Each scripted demo waits for its rolls to end, then loads its board again.
+			EntityTypes.Character first = null;
+			bool looped = false;
+			for (int i = 0; i < 60 * 60 && !looped; i++)
+			{
+				EngineStandIn.RunFrame();
+				first = first ?? dialog.Player.character;
+				looped = first != null && dialog.Player.character != first;
+			}
+			// Level 5's demo only shows a minigame starter: no character, nothing to replay.
+			Assert.True(level == "5" ? first == null : looped, "the demo of level " + level + " did not loop");
+			Assert.True(errors.Count == 0, level + ": " + string.Join("\n", errors));
+			UnityEngine.Object.Destroy(dialog.transform.root.gameObject);
+			EngineStandIn.RunFrame();
+		}
 	}
 
 	// ---- the scene ----
@@ -301,39 +325,7 @@ public class GameSceneTests
 		return go;
 	}
 
-	/// <summary>The character's view: its Spine animations (timed), animation controller and shadow.</summary>
-	static GameObject CharacterPrefab()
-	{
-		GameObject go = new GameObject("character");
-		SkeletonAnimation skeleton = go.AddComponent<SkeletonAnimation>();
-		foreach (string dir in new[] { "Left", "Right", "Up", "Down" })
-			foreach (string name in new[] { "rollEnter", "roll", "rollEnd", "idle" })
-				skeleton.skeleton.Data.AddAnimation(name + dir, name == "roll" ? 0.3f : 0.1f);
-		foreach (string name in new[] { "death1", "death2", "death3", "success1_smoke", "success1", "success2", "idleDown_wave" })
-			skeleton.skeleton.Data.AddAnimation(name, 1f);
-		go.AddComponent<CharacterAnimationController>().idleToInactiveTime = 3f;
-		go.AddComponent<CharacterView>().ShadowObject = new GameObject("shadow").transform;
-		go.GetComponent<CharacterView>().ShadowObject.SetParent(go.transform, false);
-		return go;
-	}
-
 	// ---- helpers ----
-
-	static void RegisterMap(string path, int width, int height)
-	{
-		EngineStandIn.RegisterPrefab(path, () =>
-		{
-			GameObject go = new GameObject("map");
-			go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
-			GridToolSize size = go.AddComponent<GridToolSize>();
-			size.GridWidth = width;
-			size.GridHeight = height;
-			GameObject markers = Ui(go, "GridMarkers");
-			Ui(markers, "GridMarkerBottomLeft");
-			Ui(markers, "GridMarkerTopRight").transform.localPosition = new Vector3(width - 1, height - 1, 0f);
-			return go;
-		});
-	}
 
 	static Camera NewCamera(string name)
 	{
