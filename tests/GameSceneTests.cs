@@ -8,9 +8,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The Game scene played through GameController on the stand-in engine: a plain scene (cameras,
-/// HUD, the dialogs' prefabs with the parts their code looks up, blank maps and elements) with
-/// level 1 injected as SceneTransition does.
+/// The Game scene played through GameController on the stand-in engine: the host's own "Game"
+/// scene and prefabs, with the level injected as SceneTransition does.
 /// </summary>
 [Collection("Engine")]
 public class GameSceneTests
@@ -30,23 +29,9 @@ public class GameSceneTests
 				errors.Add(message);
 		};
 		typeof(LevelInstantiator).GetField("factories", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		GameAudioMixerGroupsData mixer = GameAudioMixerGroupsData.Instance;
-		mixer.MasterMixer = mixer.MusicMixer = mixer.SFXMixer = new UnityEngine.Audio.AudioMixer();
-		mixer.SnapshotGame = mixer.MasterMixer.FindSnapshot("Game");
+		Host.Setup.DataScenes.Register();
 		Host.Setup.BoardPrefabs.Register();
-		EngineStandIn.RegisterPrefab("IconSpawnerCanvas", () =>
-		{
-			GameObject canvas = Ui(null, "IconSpawnerCanvas");
-			canvas.AddComponent<Canvas>();
-			Add<Camera>(canvas, "Camera").orthographic = true;
-			return canvas;
-		});
-		EngineStandIn.RegisterPrefab("Notifications/Notification", () =>
-		{
-			GameObject go = Ui(null, "Notification");
-			go.AddComponent<Notification>().NotificationText = Add<Text>(go, "NotificationText");
-			return go;
-		});
+		Host.Setup.GameScene.Register();
 	}
 
 	[Fact]
@@ -55,7 +40,7 @@ public class GameSceneTests
 		StartLevel("1");
 		// Level 1: up collects the diamond, right the star, down reaches the target.
 		Roll(KeyCode.UpArrow);
-		Assert.Equal("1", Find<Text>("Diamonds").text);
+		Assert.Equal("1", controller.CanvasController.GetCanvasData().DiamondCountText.text);
 		Roll(KeyCode.RightArrow);
 		Roll(KeyCode.DownArrow);
 		EngineStandIn.RunSeconds(4f);
@@ -68,7 +53,7 @@ public class GameSceneTests
 		Assert.Equal(2, GameDataService.Data.GetNextLevel());
 		Assert.Equal(3, GameDataService.EnergyCount);
 		var score = new ScoreCalculator(1, 1, 3, controller.GamePlayTime, ScoreCalculator.GetScoreInfo("1"));
-		Assert.Equal(score.Score.ToString(), Find<Text>("TotalScore").text);
+		Assert.Equal(score.Score.ToString(), UnityEngine.Object.FindObjectOfType<WinScreen>().TotalScore.text);
 	}
 
 	[Fact]
@@ -92,12 +77,12 @@ public class GameSceneTests
 		controller.UI_PauseButtonPressed();
 		EngineStandIn.RunFrames(2);
 		PauseMenu menu = UnityEngine.Object.FindObjectOfType<PauseMenu>();
-		Assert.Equal("x1", Find<Text>("SolutionCost").text);
+		Assert.Equal("x1", GameObject.Find("SolutionCost").GetComponent<Text>().text);
 
 		// No diamonds yet: nothing is spent and no solution is shown.
 		menu._solutionPressed();
 		EngineStandIn.RunSeconds(2f);
-		Assert.Equal(Garvetra.Unity.Localization.Translator.T("NOTIFICATION_DIAMONDS_NOT_ENOUGH"), Find<Text>("NotificationText").text);
+		Assert.Equal(Garvetra.Unity.Localization.Translator.T("NOTIFICATION_DIAMONDS_NOT_ENOUGH"), UnityEngine.Object.FindObjectOfType<Notification>().NotificationText.text);
 		Assert.False(GameDataService.Data.IsSolutionUnlocked("1"));
 		Assert.Null(UnityEngine.Object.FindObjectOfType<SolutionDialog>());
 
@@ -124,11 +109,11 @@ public class GameSceneTests
 	[Fact]
 	public void EdgesTutorial_DemoBoardRollsToItsEndAndLoops()
 	{
-		GameObject prefab = EngineStandIn.BuildAsset(DialogPrefab<GameMechanicsPlayer, GameMechanicsDialog>);
-		GameMechanicsDialog dialog = GameMechanicsDialogControllerBase.CreateGameMechanicsDialog(prefab.transform, "3");
-		dialog.SetCameras(NewCamera("Camera UI"));
-		dialog.FadeIn();
-		Assert.Null(GameMechanicsDialogControllerBase.CreateGameMechanicsDialog(prefab.transform, "2"));
+		// Level 3 opens the Edges tutorial before play; level 2 has none.
+		StartLevel("3");
+		GameMechanicsDialog dialog = UnityEngine.Object.FindObjectOfType<GameMechanicsDialog>();
+		Assert.NotNull(dialog);
+		Assert.Null(GameMechanicsDialogControllerBase.CreateGameMechanicsDialog(controller.GameMechanicsDialogPrefab, "2"));
 
 		// Right until the block at (4,2), then down over the edge; then the demo starts again.
 		var positions = new List<Vector2>();
@@ -157,11 +142,11 @@ public class GameSceneTests
 	[Fact]
 	public void EveryTutorialDialog_PlaysItsDemoBoard()
 	{
-		GameObject prefab = EngineStandIn.BuildAsset(DialogPrefab<GameMechanicsPlayer, GameMechanicsDialog>);
+		StartLevel("1");
 		foreach (string level in new[] { "3", "5", "9", "13", "16", "19", "27", "29", "34" })
 		{
-			GameMechanicsDialog dialog = GameMechanicsDialogControllerBase.CreateGameMechanicsDialog(prefab.transform, level);
-			dialog.SetCameras(NewCamera("Camera UI"));
+			GameMechanicsDialog dialog = GameMechanicsDialogControllerBase.CreateGameMechanicsDialog(controller.GameMechanicsDialogPrefab, level);
+			dialog.SetCameras(controller.CameraUI);
 			dialog.FadeIn();
 			// Each scripted demo waits for its rolls to end, then loads its board again.
 			EntityTypes.Character first = null;
@@ -180,13 +165,13 @@ public class GameSceneTests
 		}
 	}
 
-	// ---- the scene ----
-
+	/// <summary>Loads the host's Game scene on the level, as SceneTransition does.</summary>
 	void StartLevel(string levelName)
 	{
 		SceneDataInjection.Set<string>("LevelName", levelName);
-		EngineStandIn.BuildDeferred(BuildGameScene);
+		EngineStandIn.LoadScene("Game");
 		EngineStandIn.RunFrames(3);
+		controller = UnityEngine.Object.FindObjectOfType<GameController>();
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
 
@@ -195,172 +180,5 @@ public class GameSceneTests
 	{
 		EngineStandIn.PressKey(key);
 		EngineStandIn.RunSeconds(3f);
-	}
-
-	void BuildGameScene()
-	{
-		Camera main = NewCamera("Main Camera");
-		Camera ui = NewCamera("Camera UI");
-		CameraViewFitUI fit = main.gameObject.AddComponent<CameraViewFitUI>();
-		fit.CameraUI = ui;
-
-		GameObject go = new GameObject("GameController");
-		go.AddComponent<TouchScript.Gestures.FlickGesture>();
-		controller = go.AddComponent<GameController>();
-		controller.LevelRootObject = new GameObject("LevelRoot").transform;
-		controller.CameraMapAlign = main.gameObject.AddComponent<CameraAlignWithMap>();
-		controller.CameraUI = ui;
-		controller.CameraFX = NewCamera("Camera FX");
-		controller.MusicDJ = DJ();
-
-		GameObject canvas = Ui(null, "GameCanvas");
-		canvas.AddComponent<Canvas>();
-		GameCanvasController canvasController = canvas.AddComponent<GameCanvasController>();
-		canvasController.Canvas_Normal = Hud(canvas, "Normal");
-		canvasController.Canvas_iPad = Hud(canvas, "iPad");
-		canvasController.CameraFitUI = fit;
-		controller.CanvasController = canvasController;
-		controller.PanelController = canvas.AddComponent<GamePanelController>();
-
-		controller.SwipeTutorial = new GameObject("SwipeTutorial").AddComponent<SwipeTutorialController>();
-		controller.SwipeTutorial.swipeAnimatorPrefab = EngineStandIn.BuildAsset(() => Add<Animator>(null, "Hint").gameObject);
-
-		controller.WinScreenPrefab = EngineStandIn.BuildAsset(WinScreenPrefab);
-		controller.LoseScreenPrefab = EngineStandIn.BuildAsset(LoseScreenPrefab);
-		controller.PauseMenuPrefab = EngineStandIn.BuildAsset(PauseMenuPrefab);
-		controller.SolutionDialogPrefab = EngineStandIn.BuildAsset(DialogPrefab<SolutionPlayer, SolutionDialog>);
-	}
-
-	static GameCanvasData Hud(GameObject canvas, string name)
-	{
-		GameObject go = Ui(canvas, name);
-		go.AddComponent<Canvas>();
-		GameCanvasData data = go.AddComponent<GameCanvasData>();
-		data.GameArea = Ui(go, "GameArea").GetComponent<RectTransform>();
-		data.LevelTitleText = Add<Text>(go, "LevelTitle");
-		data.LevelNameText = Add<Text>(go, "LevelName");
-		data.DiamondCountText = Add<Text>(go, "Diamonds");
-		data.MoveCountText = Add<Text>(go, "Moves");
-		data.EnergyCountText = Add<Text>(go, "Energy");
-		data.StarsTransformsList = new List<Transform> { Ui(go, "Star1").transform };
-		data.StarsTransformsList[0].gameObject.SetActive(false);
-		data.RestartButtonRect = Ui(go, "Restart").GetComponent<RectTransform>();
-		data.EnergySourceRect = Ui(go, "EnergySource").GetComponent<RectTransform>();
-		return data;
-	}
-
-	static GameObject WinScreenPrefab()
-	{
-		GameObject go = Ui(null, "WinScreen");
-		go.AddComponent<Canvas>();
-		go.AddComponent<AudioSource>();
-		WinScreen s = go.AddComponent<WinScreen>();
-		s.MainPanel = Ui(go, "Main").GetComponent<RectTransform>();
-		s.BadgePanel = Ui(go, "Badge").GetComponent<RectTransform>();
-		s.RibbonPanel = Ui(go, "Ribbon").GetComponent<RectTransform>();
-		foreach (string text in new[] { "StarsText", "StarsScore", "TimeText", "TimeScore", "MovesText", "MovesScore", "DiamondsText", "DiamondsScore", "TotalScore" })
-			typeof(WinScreen).GetField(text).SetValue(s, Add<Text>(go, text));
-		foreach (string icon in new[] { "StarIcon", "TimeIcon", "MovesIcon", "DiamondsIcon", "BackgroundStripes" })
-			typeof(WinScreen).GetField(icon).SetValue(s, Add<ImageTK2D>(go, icon));
-		s.Vignette = Add<Image>(go, "Vignette");
-		s.CollisionParticles = EngineStandIn.BuildAsset(() => Add<ParticleSystem>(null, "Particles").gameObject);
-		s.FireworksPrefab = EngineStandIn.BuildAsset(() => Add<Fireworks>(null, "Fireworks").gameObject);
-		s.StarsAnimator = Add<Animator>(go, "Stars");
-		s.StarsAnimator.gameObject.AddComponent<AnimationEventListener>();
-		s.VillageAnimation = Add<Animation>(go, "Village");
-		s.MusicDJ = DJ();
-		return go;
-	}
-
-	static GameObject LoseScreenPrefab()
-	{
-		GameObject go = Ui(null, "LoseScreen");
-		go.AddComponent<Canvas>();
-		LoseScreen s = go.AddComponent<LoseScreen>();
-		s.CharacterPrefab = EngineStandIn.BuildAsset(() => Add<SkeletonAnimation>(null, "Character").gameObject);
-		s.MainPanel = Ui(go, "Main").GetComponent<RectTransform>();
-		s.BadgePanel = Ui(go, "Badge").GetComponent<RectTransform>();
-		s.RibbonPanel = Ui(go, "Ribbon").GetComponent<RectTransform>();
-		s.EnergySourceRect = Ui(go, "EnergySource").GetComponent<RectTransform>();
-		s.Background = Add<Image>(go, "Background");
-		s.Vignette = Add<Image>(go, "Vignette");
-		s.CharacterContainer = Ui(go, "CharacterContainer");
-		s.LevelName = Add<Text>(go, "LevelName");
-		s.EnergyIconPrefab = EngineStandIn.BuildAsset(() => new GameObject("EnergyIcon"));
-		s.EnergyUsedPrefab = EngineStandIn.BuildAsset(() => new GameObject("EnergyUsed"));
-		return go;
-	}
-
-	static GameObject PauseMenuPrefab()
-	{
-		GameObject go = Ui(null, "PauseMenu");
-		go.AddComponent<Canvas>();
-		go.AddComponent<CanvasGroup>();
-		PauseMenu menu = go.AddComponent<PauseMenu>();
-		menu.DiamondIconPrefab = EngineStandIn.BuildAsset(() => new GameObject("DiamondIcon"));
-		menu.diamondIcon = Ui(go, "DiamondIcon").GetComponent<RectTransform>();
-		foreach (string text in new[] { "DiamondsLeft", "EnergyLeft", "SolutionCost" })
-			SetField(menu, text, Add<Text>(go, text));
-		SetField(menu, "SolutionUnlockButton", Add<Button>(go, "Unlock"));
-		SetField(menu, "SolutionLockedTransform", Ui(go, "Locked").GetComponent<RectTransform>());
-		SetField(menu, "SolutionUnlockedTransform", Ui(go, "Unlocked").GetComponent<RectTransform>());
-		return go;
-	}
-
-	/// <summary>A dialog with its own board: the root child "Camera" and a level root.</summary>
-	static GameObject DialogPrefab<TPlayer, TDialog>() where TPlayer : MonoBehaviour where TDialog : DialogBase
-	{
-		GameObject go = Ui(null, typeof(TDialog).Name);
-		go.AddComponent<Canvas>();
-		go.AddComponent<CanvasGroup>();
-		Camera camera = Add<Camera>(go, "Camera");
-		camera.gameObject.AddComponent<CameraViewFitUI>();
-		TPlayer player = go.AddComponent<TPlayer>();
-		typeof(TPlayer).GetField("CameraMapAlign").SetValue(player, camera.gameObject.AddComponent<CameraAlignWithMap>());
-		typeof(TPlayer).GetField("LevelRootObject").SetValue(player, new GameObject("LevelRoot").transform);
-		((Transform)typeof(TPlayer).GetField("LevelRootObject").GetValue(player)).SetParent(go.transform, false);
-		TDialog dialog = go.AddComponent<TDialog>();
-		typeof(TDialog).GetField("PlayerTargetTransform").SetValue(dialog, Ui(go, "PlayerArea").GetComponent<RectTransform>());
-		typeof(TDialog).GetField("textField").SetValue(dialog, Add<Text>(go, "Text"));
-		return go;
-	}
-
-	// ---- helpers ----
-
-	static Camera NewCamera(string name)
-	{
-		Camera camera = new GameObject(name).AddComponent<Camera>();
-		camera.orthographic = true;
-		return camera;
-	}
-
-	static MusicManagerDJ DJ()
-	{
-		MusicManagerDJ dj = new MusicManagerDJ();
-		SetField(dj, "Musics", new[] { Resources.Load<AudioClip>("Music/Game") });
-		return dj;
-	}
-
-	static GameObject Ui(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name, typeof(RectTransform));
-		if (parent != null)
-			go.transform.SetParent(parent.transform, false);
-		return go;
-	}
-
-	static T Add<T>(GameObject parent, string name) where T : Component
-	{
-		return Ui(parent, name).AddComponent<T>();
-	}
-
-	static T Find<T>(string name) where T : Component
-	{
-		return GameObject.Find(name).GetComponent<T>();
-	}
-
-	static void SetField(object target, string name, object value)
-	{
-		target.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
 	}
 }
