@@ -70,10 +70,9 @@ namespace Host.Setup
 			});
 		}
 
-		static GameObject Character()
+		/// <summary>The character's skeleton with every animation CharacterAnimationController plays.</summary>
+		internal static SkeletonAnimation AddCharacterSkeleton(GameObject go)
 		{
-			GameObject go = Element("character");
-
 			SkeletonAnimation skeleton = go.AddComponent<SkeletonAnimation>();
 			foreach (string dir in new[] { "Left", "Right", "Up", "Down" })
 			{
@@ -86,6 +85,13 @@ namespace Host.Setup
 			{
 				skeleton.skeleton.Data.AddAnimation(name, 1f);
 			}
+			return skeleton;
+		}
+
+		static GameObject Character()
+		{
+			GameObject go = Element("character");
+			AddCharacterSkeleton(go);
 
 			CharacterAnimationController animation = go.AddComponent<CharacterAnimationController>();
 			animation.idleToInactiveTime = 3f;

@@ -338,20 +338,10 @@ namespace Host.Setup
 			input.MC = movement;
 		}
 
-		/// <summary>The character's skeleton with every animation CharacterAnimationController plays.</summary>
 		static GameObject SpineCharacter()
 		{
 			GameObject character = new GameObject("Character");
-			SkeletonAnimation skeleton = character.AddComponent<SkeletonAnimation>();
-			foreach (string dir in new[] { "Left", "Right", "Up", "Down" })
-			{
-				skeleton.skeleton.Data.AddAnimation("rollEnter" + dir, 0.1f);
-				skeleton.skeleton.Data.AddAnimation("roll" + dir, 0.3f);
-				skeleton.skeleton.Data.AddAnimation("rollEnd" + dir, 0.1f);
-				skeleton.skeleton.Data.AddAnimation("idle" + dir, 1f);
-			}
-			foreach (string name in new[] { "death1", "death2", "death3", "success1_smoke", "success1", "success2", "idleDown_wave" })
-				skeleton.skeleton.Data.AddAnimation(name, 1f);
+			BoardPrefabs.AddCharacterSkeleton(character);
 			return character;
 		}
 
