@@ -2,8 +2,6 @@
  * The host: does the engine's part for the game's scripts. It registers every scene setup in
  * Host.Setup, loads the first scene (Intro, or the one named on the command line) and runs frames
  * of the engine stand-in, taking typed commands from standard input one a line (see `help`).
- * Game types and optional stand-ins (UI, TouchScript, Camera) are reached by reflection only, so
- * the host runs whatever part of the game is in the build.
  */
 using System;
 using System.Collections.Concurrent;
@@ -15,7 +13,10 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using TouchScript.Gestures;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -29,11 +30,9 @@ namespace Host
 		static readonly ConcurrentQueue<string> commands = new ConcurrentQueue<string>();
 		static readonly AutoResetEvent commandArrived = new AutoResetEvent(false);
 		static volatile bool inputEnded;
-		static Assembly game;
 
 		public static int Main(string[] args)
 		{
-			game = typeof(EngineStandIn).Assembly;
 			ApplySettings();
 			RegisterSetups();
 
@@ -71,11 +70,8 @@ namespace Host
 			string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 			if (!string.IsNullOrEmpty(url))
 			{
-				Type api = game.GetType("Online.API.ServerJsonAPI");
-				MemberInfo baseUrl = api == null ? null : (MemberInfo)api.GetField("BaseUrl") ?? api.GetProperty("BaseUrl");
-				if (baseUrl is FieldInfo) ((FieldInfo)baseUrl).SetValue(null, url);
-				else if (baseUrl is PropertyInfo) ((PropertyInfo)baseUrl).SetValue(null, url);
-				Say(baseUrl == null ? "GAME_SERVER_URL ignored: the server API is not in the build" : "server " + url);
+				Online.API.ServerJsonAPI.BaseUrl = url;
+				Say("server " + url);
 			}
 		}
 
@@ -256,93 +252,49 @@ namespace Host
 			return found;
 		}
 
-		/// <summary>The component on go or its nearest parent whose type is, or derives from, typeName.</summary>
-		static Component Upward(GameObject go, string typeName)
-		{
-			for (Transform t = go.transform; t != null; t = t.parent)
-				foreach (Component c in t.GetComponents<Component>())
-					if (c != null && Is(c.GetType(), typeName))
-						return c;
-			return null;
-		}
-
-		static bool Is(Type type, string fullName)
-		{
-			for (; type != null; type = type.BaseType)
-				if (type.FullName == fullName)
-					return true;
-			return false;
-		}
-
-		static object Get(object target, string member)
-		{
-			Type type = target.GetType();
-			PropertyInfo p = type.GetProperty(member, BindingFlags.Public | BindingFlags.Instance);
-			if (p != null)
-				return p.GetValue(target);
-			FieldInfo f = type.GetField(member, BindingFlags.Public | BindingFlags.Instance);
-			return f == null ? null : f.GetValue(target);
-		}
-
-		static object Call(object target, string method, params object[] args)
-		{
-			MethodInfo m = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-				.FirstOrDefault(x => x.Name == method && x.GetParameters().Length >= args.Length
-					&& x.GetParameters().Skip(args.Length).All(p => p.IsOptional));
-			if (m == null)
-				throw new MissingMethodException(target.GetType().Name, method);
-			// Optional parameters left out take their defaults.
-			object[] all = m.GetParameters().Select((p, i) => i < args.Length ? args[i] : p.DefaultValue).ToArray();
-			return m.Invoke(target, all);
-		}
-
 		static bool Enabled(Component c)
 		{
-			object enabled = Get(c, "enabled");
-			return !(enabled is bool) || (bool)enabled;
+			Behaviour b = c as Behaviour;
+			return b == null || b.enabled;
 		}
 
 		static Vector2 ScreenPoint(GameObject go)
 		{
 			Vector3 world = go.transform.position;
-			Type cameraType = game.GetType("UnityEngine.Camera");
-			PropertyInfo main = cameraType == null ? null : cameraType.GetProperty("main", BindingFlags.Public | BindingFlags.Static);
-			object camera = main == null ? null : main.GetValue(null);
-			if (camera != null && (UnityEngine.Object)camera)
-				world = (Vector3)Call(camera, "WorldToScreenPoint", world);
+			if (Camera.main != null)
+				world = Camera.main.WorldToScreenPoint(world);
 			return new Vector2(world.x, world.y);
 		}
 
 		static void Click(GameObject go, bool tapFirst)
 		{
 			string path = PathOf(go.transform);
-			Component tap = Upward(go, "TouchScript.Gestures.TapGesture");
+			TapGesture tap = go.GetComponentInParent<TapGesture>();
 			if (tapFirst && tap != null)
 			{
-				Call(tap, "RaiseTap", ScreenPoint(tap.gameObject));
+				tap.RaiseTap(ScreenPoint(tap.gameObject));
 				Say("tapped " + PathOf(tap.transform));
 				return;
 			}
 
-			Component selectable = Upward(go, "UnityEngine.UI.Button") ?? Upward(go, "UnityEngine.UI.Toggle");
+			Selectable selectable = (Selectable)go.GetComponentInParent<Button>() ?? go.GetComponentInParent<Toggle>();
 			if (selectable != null)
 			{
 				string where = PathOf(selectable.transform);
-				if (!Enabled(selectable) || Equals(Get(selectable, "interactable"), false))
+				if (!selectable.enabled || !selectable.interactable)
 				{
 					Say(where + " is not interactable");
 					return;
 				}
-				if (Is(selectable.GetType(), "UnityEngine.UI.Toggle"))
+				Toggle toggle = selectable as Toggle;
+				if (toggle != null)
 				{
-					bool on = !(bool)Get(selectable, "isOn");
-					selectable.GetType().GetProperty("isOn").SetValue(selectable, on);
-					on = (bool)Get(selectable, "isOn");
-					Say("toggled " + where + (on ? " on" : " off"));
+					toggle.isOn = !toggle.isOn;
+					Say("toggled " + where + (toggle.isOn ? " on" : " off"));
 				}
 				else
 				{
-					Call(Get(selectable, "onClick"), "Invoke");
+					((Button)selectable).onClick.Invoke();
 					Say("clicked " + where);
 				}
 				return;
@@ -362,7 +314,7 @@ namespace Host
 
 			if (tap != null)
 			{
-				Call(tap, "RaiseTap", ScreenPoint(tap.gameObject));
+				tap.RaiseTap(ScreenPoint(tap.gameObject));
 				Say("tapped " + PathOf(tap.transform));
 				return;
 			}
@@ -387,52 +339,31 @@ namespace Host
 			return any;
 		}
 
-		/// <summary>Pointer down, up and click to the handlers of go (UnityEngine.EventSystems).</summary>
+		/// <summary>A pointer press to the handlers of go (UnityEngine.EventSystems).</summary>
 		static bool Pointer(GameObject go)
 		{
-			string[][] steps = {
-				new[] { "UnityEngine.EventSystems.IPointerDownHandler", "OnPointerDown" },
-				new[] { "UnityEngine.EventSystems.IPointerUpHandler", "OnPointerUp" },
-				new[] { "UnityEngine.EventSystems.IPointerClickHandler", "OnPointerClick" } };
+			PointerEventData data = new PointerEventData(EventSystem.current) { position = ScreenPoint(go) };
 			bool any = false;
-			foreach (string[] step in steps)
-				foreach (Component c in go.GetComponents<Component>())
+			foreach (IPointerDownHandler handler in go.GetComponents<IPointerDownHandler>())
+				if (Enabled((Component)handler))
 				{
-					if (c == null || !Enabled(c) || c.GetType().GetInterface(step[0]) == null)
-						continue;
-					MethodInfo m = c.GetType().GetInterface(step[0]).GetMethod(step[1]);
-					m.Invoke(c, new[] { PointerData(m.GetParameters()[0].ParameterType, go) });
+					handler.OnPointerDown(data);
 					any = true;
 				}
 			return any;
 		}
 
-		static object PointerData(Type type, GameObject go)
-		{
-			ConstructorInfo ctor = type.GetConstructors().OrderBy(c => c.GetParameters().Length).FirstOrDefault();
-			if (ctor == null)
-				return null;
-			object data = ctor.Invoke(ctor.GetParameters().Select(p => (object)null).ToArray());
-			PropertyInfo position = type.GetProperty("position");
-			if (position != null && position.CanWrite)
-				position.SetValue(data, ScreenPoint(go));
-			return data;
-		}
-
 		static void Flick(Vector2 delta)
 		{
-			Type flickType = game.GetType("TouchScript.Gestures.FlickGesture");
 			int raised = 0;
-			if (flickType != null)
-				foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(flickType))
-				{
-					Component c = (Component)o;
-					if (!c.gameObject.activeInHierarchy || !Enabled(c))
-						continue;
-					Call(c, "RaiseFlick", delta);
-					Say("flicked " + PathOf(c.transform) + " by " + delta);
-					raised++;
-				}
+			foreach (FlickGesture flick in UnityEngine.Object.FindObjectsOfType<FlickGesture>())
+			{
+				if (!flick.gameObject.activeInHierarchy || !flick.enabled)
+					continue;
+				flick.RaiseFlick(delta);
+				Say("flicked " + PathOf(flick.transform) + " by " + delta);
+				raised++;
+			}
 			if (raised > 0)
 				return;
 
@@ -476,15 +407,16 @@ namespace Host
 				if (c == null || !Enabled(c))
 					continue;
 				Type type = c.GetType();
-				if (Is(type, "UnityEngine.UI.Button") || Is(type, "UnityEngine.UI.Toggle"))
+				if (c is Button || c is Toggle)
 				{
-					string state = Equals(Get(c, "interactable"), false) ? " disabled" : "";
-					if (Is(type, "UnityEngine.UI.Toggle"))
-						state += (bool)Get(c, "isOn") ? " on" : " off";
-					parts.Add("[" + (Is(type, "UnityEngine.UI.Button") ? "Button" : "Toggle") + state + "]");
+					string state = ((Selectable)c).interactable ? "" : " disabled";
+					if (c is Toggle)
+						state += ((Toggle)c).isOn ? " on" : " off";
+					parts.Add("[" + (c is Button ? "Button" : "Toggle") + state + "]");
 				}
-				else if (Is(type, "TouchScript.Gestures.TapGesture"))
+				else if (c is TapGesture)
 					parts.Add("[Tap]");
+				// Text, InputField, TextMesh and the like: any component with a string `text`.
 				PropertyInfo textProperty = type.GetProperty("text", BindingFlags.Public | BindingFlags.Instance);
 				if (textProperty != null && textProperty.PropertyType == typeof(string) && textProperty.GetIndexParameters().Length == 0)
 				{
