@@ -11,7 +11,6 @@ using Garvetra.Unity;
 using Garvetra.Unity.Localization;
 using Online;
 using UniRx;
-using UnityEngine.Analytics;
 
 namespace InGameLevelEditor
 {
@@ -277,7 +276,7 @@ namespace InGameLevelEditor
 
         void IEditorUIHandler.OpenMenuButtonPressed()
         {
-            editorUI.ShowMenuDialog(show: true, animated: false);
+            editorUI.ShowMenuDialog(visible: true, settingInitialState: false);
         }
 
 
@@ -285,7 +284,7 @@ namespace InGameLevelEditor
 
         void IEditorUIHandler.MenuQuitPressed()
         {
-            editorUI.ShowMenuDialog(show: false, animated: false);
+            editorUI.ShowMenuDialog(visible: false, settingInitialState: false);
         }
 
         void IEditorUIHandler.MenuResizeMap6x9Pressed()
@@ -393,7 +392,7 @@ namespace InGameLevelEditor
         void IEditorUIHandler.MenuMainMenuPressed()
         {
             SceneDataInjection.Set<bool>(LevelSelectionMainMenuTransition.KEY_ShowMainMenu, true);
-            SceneTransition.LoadScene("LevelSelection", useDefaultTransition: true);
+            SceneTransition.LoadScene("LevelSelection");
         }
 
         void IEditorUIHandler.MenuFacebookLoginDialogLoginPressed()
@@ -824,7 +823,7 @@ namespace InGameLevelEditor
                     movementController.Update();
                 }
 
-                levelManager.Update(Time.deltaTime, simulating: true);
+                levelManager.Update(Time.deltaTime, useFixedStep: true);
             }
         }
 
@@ -920,7 +919,7 @@ namespace InGameLevelEditor
                 GarvetraBehaviourSingleton<NotificationManager>.Instance.HideAllNotifications();
                 GarvetraBehaviourSingleton<NotificationManager>.Instance.DisplayNotification(Translator.T("EDITOR_NOTIFICATION_LEVELUPLOAD_READY"));    
             
-                editorUI.ShowMenuDialog(show: true, animated: false);
+                editorUI.ShowMenuDialog(visible: true, settingInitialState: false);
                 editorUI.ShowSubmitUI(levelController.levelStorage.GetSaveLevelNameSuggestion());
 
 
@@ -1085,7 +1084,7 @@ namespace InGameLevelEditor
             editorState = EditorState.PLACE;
             setPlayMode(false);
 
-            editorUI.ShowMenuDialog(show: false, animated: true);
+            editorUI.ShowMenuDialog(visible: false, settingInitialState: true);
 
             LevelData.Level levelData = levelController.GetCurrentLevelData();
             int sizeX = levelData.MapSizeX;
@@ -1149,7 +1148,7 @@ namespace InGameLevelEditor
             {
                 GarvetraBehaviourSingleton<NotificationManager>.Instance.HideAllNotifications();
                 GarvetraBehaviourSingleton<NotificationManager>.Instance.DisplayNotification(Translator.T("EDITOR_NOTIFICATION_SOLUTION_NOT_VERIFIED"));
-                editorUI.ShowMenuDialog(show: false, animated: false);
+                editorUI.ShowMenuDialog(visible: false, settingInitialState: false);
                 setPlayMode(true);
                 displayReadyToSubmitNotification = true;
                 return false;

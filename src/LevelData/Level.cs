@@ -57,6 +57,33 @@ namespace LevelData
 		}
 
 		/// <summary>
+		/// Appends the entities of that type to the list.
+		/// </summary>
+		public void GetEntitiesByType(EntityType type, ref List<Entity> entities)
+		{
+			for (int i = 0; i < Entities.Count; i++)
+			{
+				if (Entities[i].Type == type)
+				{
+					entities.Add(Entities[i]);
+				}
+			}
+		}
+
+		public int GetEntityCount(EntityType type)
+		{
+			return Entities.FindAll(e => e.Type == type).Count;
+		}
+
+		/// <summary>
+		/// Removes every entity on the cell.
+		/// </summary>
+		public void RemoveEntitesAt(int x, int y)
+		{
+			Entities.RemoveAll(e => e.X == x && e.Y == y);
+		}
+
+		/// <summary>
 		/// A deep copy: entities and their extras are copied too.
 		/// </summary>
 		public Level Clone()
