@@ -24,6 +24,7 @@ namespace Host
 	{
 		const string Help =
 			"commands: wait <seconds> | frames <n> | key <KeyCode> | click <path> | tap <path> | flick <dx> <dy>\n" +
+			"          tap <x> <y> (at a world point) | type <path> <text> (into an InputField)\n" +
 			"          show [path] | scene <name> | help | quit\n" +
 			"<path> is an active object's hierarchy path (Canvas/Panel/Button), its end, or its name";
 
@@ -199,7 +200,15 @@ namespace Host
 					Click(Find(arg), false);
 					return 0;
 				case "tap":
-					Click(Find(arg), true);
+					string[] at = arg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+					if (at.Length == 2 && float.TryParse(at[0], NumberStyles.Float, CultureInfo.InvariantCulture, out _))
+						TapAt(new Vector3(Number(at[0]), Number(at[1]), 0f));
+					else
+						Click(Find(arg), true);
+					return 0;
+				case "type":
+					string[] typed = arg.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+					Find(typed[0]).GetComponentInParent<InputField>().text = typed.Length > 1 ? typed[1] : "";
 					return 0;
 				case "flick":
 					string[] d = arg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -319,6 +328,15 @@ namespace Host
 				return;
 			}
 			Say("nothing on " + path + " takes a click");
+		}
+
+		/// <summary>Raises every active TapGesture at the screen point of a world point (e.g. a board cell).</summary>
+		static void TapAt(Vector3 world)
+		{
+			Vector3 screen = Camera.main != null ? Camera.main.WorldToScreenPoint(world) : world;
+			foreach (TapGesture tap in UnityEngine.Object.FindObjectsOfType<TapGesture>())
+				if (tap.RaiseTap(new Vector2(screen.x, screen.y)))
+					Say("tapped " + PathOf(tap.transform) + " at " + world);
 		}
 
 		/// <summary>Sends the messages, in order, to every behaviour of go that has them.</summary>
