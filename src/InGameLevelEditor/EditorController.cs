@@ -223,6 +223,7 @@ namespace InGameLevelEditor
         {
             selectedEntity = null;
             levelController.UndoHistory();
+            solution = new EditorSolution();
             updateDiamondsStars(levelController.GetCurrentLevelData());
         }
         void IEditorUIHandler.SelectModePressed()
@@ -422,6 +423,7 @@ namespace InGameLevelEditor
             entityEditors.Add(LevelData.EntityType.TELEPORTER, typeof(TeleporterEditor));
             entityEditors.Add(LevelData.EntityType.TELEPORTER_INSTANT, typeof(TeleporterEditor));
             entityEditors.Add(LevelData.EntityType.BARREL, typeof(BarrelEditor));
+            entityEditors.Add(LevelData.EntityType.MINIGAME_STARTER, typeof(MinigameEditor));
             
         }
 
@@ -557,6 +559,11 @@ namespace InGameLevelEditor
                                     // Tapped entity has the same type as the "current tool"
                                     // -> Remove the entity
                                     removeEntityAndItsConnection(tappedEntity, levelData);
+                                }
+                                else if (blockType == LevelData.EntityType.STAR && levelData.GetEntityCount(LevelData.EntityType.STAR) >= 3)
+                                {
+                                    // The star is refused (with its notice) and the piece stays.
+                                    placeNewEntity(levelData, blockType, x, y);
                                 }
                                 else
                                 {
@@ -848,6 +855,7 @@ namespace InGameLevelEditor
         void instantiator_OnNewMap(int mapSizeX, int mapSizeY)
         {
             // ---- Clear map gfx objects ----
+            character = null;
             // Clear map objects
             for (int i = 0; i < LevelRootObject.childCount; i++)
             {
