@@ -331,6 +331,25 @@ public class EditorTests : IDisposable
 		Assert.True(SceneDataInjection.Get<bool>(LevelSelectionMainMenuTransition.KEY_ShowMainMenu));
 	}
 
+	[Fact]
+	public void AfterLeaving_ALoginNoLongerReachesTheEditorsDialogs()
+	{
+		// The login fails (no server): its status changes come and go while the editor is gone.
+		EngineStandIn.RegisterScene("EditorTestsElsewhere", () => new GameObject("Elsewhere"));
+		EngineStandIn.LoadScene("EditorTestsElsewhere");
+		EngineStandIn.RunFrames(2);
+		Online.API.ServerJsonAPI.BaseUrl = "http://127.0.0.1:" + FreePort();
+		Online.SyncManager sync = Garvetra.Unity.GarvetraBehaviourSingleton<Online.SyncManager>.Instance;
+		sync.FacebookLogin();
+		for (int i = 0; i < 2000 && sync.OnlineStatus != Online.SyncManager.OnlineStatusEnum.LOGGED_OUT; i++)
+		{
+			EngineStandIn.RunFrame();
+			System.Threading.Thread.Sleep(5);
+		}
+		EngineStandIn.RunFrames(2);
+		Assert.Empty(errors);
+	}
+
 	// ---- helpers ----
 
 	/// <summary>Character at 1,1 below the target at 1,5 (a block behind it), and a linked tunnel pair.</summary>

@@ -501,6 +501,8 @@ namespace InGameLevelEditor
         void OnDestroy()
         {
             MusicDJ.Deactivate();
+            if (SyncManager.Instance != null)
+                SyncManager.Instance.OnOnlineStatusChanged -= syncManager_OnOnlineStatusChanged;
         }
                 
         void OnEnable()
