@@ -175,7 +175,7 @@ public class CommunityWinScreen : GarvetraBehaviour
 			        Subscribe((CommunityRatingsAPI.RatingInfo ratingInfo) => {
 				// Once Display has run, a late server reply no longer overwrites the stars the
 				// player may already be editing.
-				if(!dialogDisplayed && this.gameObject != null)
+				if(!dialogDisplayed && this != null)
 				{
 					if(ratingInfo.Rating.HasValue)
 					{

@@ -28,6 +28,7 @@ public class GameController : GarvetraBehaviour
     public MusicManagerDJ MusicDJ;
 
     public GameObject WinScreenPrefab;
+    public GameObject CommunityWinScreenPrefab;
     public GameObject LoseScreenPrefab;
     public GameObject PauseMenuPrefab;
     public GameObject SolutionDialogPrefab;
@@ -277,19 +278,17 @@ public class GameController : GarvetraBehaviour
     }
 
     /// <summary>
-    /// Community levels are not recorded in the player's data. Their own win screen
-    /// (CommunityWinScreen) is joined by the community levels part; until then the score is shown
-    /// on the win screen, whose next and map buttons go back to the community levels.
+    /// Community levels are not recorded in the player's data; their win screen takes the player's
+    /// ratings of the level, and its next button suggests other community levels.
     /// </summary>
     void showCommunityWinScreen()
     {
-        var score = new ScoreCalculator(starCount, diamondCount, moveCount, gamePlayTime, new LevelScoreInfo());
-        WinScreen winScreen = Instantiate(WinScreenPrefab).GetComponent<WinScreen>();
+        CommunityWinScreen winScreen = Instantiate(CommunityWinScreenPrefab).GetComponent<CommunityWinScreen>();
         winScreen.SetCameras(CameraUI, CameraFX);
+        winScreen.SetLevelInfo(communityLevel.LevelInfo);
         winScreen.OnMainMenuClicked = () => SceneTransition.LoadScene("CommunityLevels");
-        winScreen.OnNextLevelClicked = winScreen.OnMainMenuClicked;
         winScreen.OnRestartClicked = restartLevel;
-        winScreen.Display(starCount, score.ScoreStars, gamePlayTime, score.ScoreTime, moveCount, score.ScoreMoveCount, diamondCount, score.ScoreDiamonds);
+        winScreen.Display(starCount, gamePlayTime, moveCount, diamondCount);
     }
 
     void character_OnDie(AttackType attackType)

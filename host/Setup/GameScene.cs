@@ -84,6 +84,7 @@ namespace Host.Setup
 			controller.SwipeTutorial = swipe;
 
 			controller.WinScreenPrefab = EngineStandIn.BuildAsset(WinScreenPrefab);
+			controller.CommunityWinScreenPrefab = EngineStandIn.BuildAsset(CommunityScenes.CommunityWinScreenPrefab);
 			controller.LoseScreenPrefab = EngineStandIn.BuildAsset(LoseScreenPrefab);
 			controller.PauseMenuPrefab = EngineStandIn.BuildAsset(PauseMenuPrefab);
 			controller.SolutionDialogPrefab = EngineStandIn.BuildAsset(SolutionDialogPrefab);
@@ -183,7 +184,7 @@ namespace Host.Setup
 			return go;
 		}
 
-		static GameObject LoseScreenPrefab()
+		internal static GameObject LoseScreenPrefab()
 		{
 			GameObject go = Ui(null, "LoseScreen");
 			go.AddComponent<Canvas>();
@@ -276,7 +277,7 @@ namespace Host.Setup
 			levelRoot = Child(root, "LevelRoot").transform;
 		}
 
-		static GameObject NoEnergyDialogPrefab()
+		internal static GameObject NoEnergyDialogPrefab()
 		{
 			GameObject go = Ui(null, "NoEnergyDialog");
 			go.AddComponent<Canvas>();

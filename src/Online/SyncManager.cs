@@ -193,7 +193,7 @@ public class SyncManager : Garvetra.Unity.GarvetraBehaviourSingleton<SyncManager
 				Online.API.Facebook.Register(UserData.UserId, UserData.AuthToken, facebookAccessToken.UserId, facebookAccessToken.TokenString)
 					.CatchIgnore((Online.API.ServerJsonException exRegister) =>
 						{
-							Debug.LogErrorFormat(LOGTAG + "Online.API.Facebook.GetUserId error: {0}", exRegister);
+							Debug.LogErrorFormat(LOGTAG + "Online.API.Facebook.Register error: {0}", exRegister);
 							SyncState = SyncStateEnum.NONE;
 							// Unauthorized means the Facebook token was rejected, so the player is
 							// logged out; any other status is treated like a network error and

@@ -3,8 +3,8 @@
  * player is one local user taken from the settings FB_USER_ID (default "local-user") and
  * FB_USER_NAME (default "Local Player"). Init and log-in always succeed and answer on the next
  * frame; the log-in is remembered in PlayerPrefs so a later Init finds the user logged in, as the
- * SDK keeps its token. API answers "me" (id, name, first_name, picture) and "me/friends" (an empty
- * list) from that user.
+ * SDK keeps its token. API answers "me" (id, name, first_name, picture) from that user and
+ * "me/friends" from the setting FB_FRIENDS ("id[:first name]" entries separated by commas).
  */
 using System;
 using System.Collections.Generic;
@@ -122,9 +122,19 @@ namespace Facebook.Unity
 				return new FacebookResult(null, null, picture);
 			if (path == "me/friends")
 			{
+				var friends = new List<object>();
+				foreach (string entry in AccessToken.LocalUserFriends.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					string[] parts = entry.Trim().Split(new[] { ':' }, 2);
+					friends.Add(new Dictionary<string, object> {
+						{ "id", parts[0] },
+						{ "first_name", parts.Length > 1 ? parts[1] : parts[0] },
+						{ "picture", picture }
+					});
+				}
 				return new FacebookResult(null, null, new Dictionary<string, object> {
-					{ "data", new List<object>() },
-					{ "summary", new Dictionary<string, object> { { "total_count", 0 } } }
+					{ "data", friends },
+					{ "summary", new Dictionary<string, object> { { "total_count", friends.Count } } }
 				});
 			}
 			return new FacebookResult("The Facebook stand-in does not answer " + query, null, null);
