@@ -212,13 +212,14 @@ namespace Host.Setup
 
 		/// <summary>
 		/// Runs the four server self-tests at once. They report only failures, to the log; once no
-		/// log line has come for six seconds (one retry of a failed call included), this logs the
-		/// count of errors and exceptions they left.
+		/// log line has come for six seconds of game time (one retry of a failed call included) and
+		/// one of real time, this logs the count of errors and exceptions they left.
 		/// </summary>
 		public class OnlineSelfTests : MonoBehaviour
 		{
 			int errors;
 			float quietSince;
+			DateTime quietSinceReal;
 			bool reported;
 
 			void Start()
@@ -229,6 +230,7 @@ namespace Host.Setup
 				Online.OnlineUserDataTest.SetDataTest();
 				Online.OnlineUserDataTest.ConflictTest();
 				quietSince = Time.time;
+				quietSinceReal = DateTime.UtcNow;
 			}
 
 			void onLog(LogType type, string message)
@@ -236,11 +238,12 @@ namespace Host.Setup
 				if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert)
 					errors++;
 				quietSince = Time.time;
+				quietSinceReal = DateTime.UtcNow;
 			}
 
 			void Update()
 			{
-				if (reported || Time.time - quietSince < 6f)
+				if (reported || Time.time - quietSince < 6f || (DateTime.UtcNow - quietSinceReal).TotalSeconds < 1)
 					return;
 				reported = true;
 				EngineStandIn.LogMessage -= onLog;

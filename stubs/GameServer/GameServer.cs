@@ -98,8 +98,7 @@ namespace GameServerStandIn
 		public void Dispose()
 		{
 			if (listener.IsListening)
-				listener.Stop();
-			listener.Close();
+				listener.Close();
 		}
 
 		void serve()
