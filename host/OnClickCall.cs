@@ -14,6 +14,8 @@ namespace Host
 	{
 		public Component Target;
 		public string Method;
+		/// <summary>The inspector's fixed argument, for a Button calling a method that takes an int.</summary>
+		public int Argument;
 
 		/// <summary>Wires control's Button or Toggle to call method on target.</summary>
 		public static void Wire(Component control, Component target, string method)
@@ -38,7 +40,7 @@ namespace Host
 			MethodInfo method = Target.GetType().GetMethod(Method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 			if (method == null)
 				throw new MissingMethodException(Target.GetType().Name, Method);
-			method.Invoke(Target, method.GetParameters().Length == 0 ? null : new object[] { value });
+			method.Invoke(Target, method.GetParameters().Length == 0 ? null : new object[] { value ?? Argument });
 		}
 	}
 }

@@ -24,6 +24,7 @@ namespace Host
 	{
 		const string Help =
 			"commands: wait <seconds> | frames <n> | key <KeyCode> | click <path> | tap <path> | flick <dx> <dy>\n" +
+			"          press [x y] | release\n" +
 			"          show [path] | scene <name> | help | quit\n" +
 			"<path> is an active object's hierarchy path (Canvas/Panel/Button), its end, or its name";
 
@@ -205,6 +206,10 @@ namespace Host
 					string[] d = arg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 					Flick(new Vector2(Number(d[0]), Number(d[1])));
 					return 0;
+				case "press":
+				case "release":
+					Press(words[0] == "press", arg);
+					return 0;
 				case "show":
 					Show(arg);
 					return 0;
@@ -376,6 +381,26 @@ namespace Host
 				EngineStandIn.Touch(start + delta * (i / 3f), i < 3 ? TouchPhase.Moved : TouchPhase.Ended);
 			}
 			Say("swiped from " + start + " by " + delta);
+		}
+
+		/// <summary>
+		/// Raises every active PressGesture (or ReleaseGesture) at a point given as fractions of the
+		/// screen (x y, 0..1; the centre when omitted).
+		/// </summary>
+		static void Press(bool press, string arg)
+		{
+			string[] d = arg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			Vector2 at = new Vector2(d.Length > 0 ? Number(d[0]) : 0.5f, d.Length > 1 ? Number(d[1]) : 0.5f);
+			at = new Vector2(at.x * Screen.width, at.y * Screen.height);
+			int raised = 0;
+			foreach (Gesture gesture in UnityEngine.Object.FindObjectsOfType<Gesture>())
+			{
+				bool done = press ? gesture is PressGesture && ((PressGesture)gesture).RaisePress(at)
+					: gesture is ReleaseGesture && ((ReleaseGesture)gesture).RaiseRelease(at);
+				if (done)
+					raised++;
+			}
+			Say((press ? "pressed " : "released ") + raised + " gesture(s) at " + at);
 		}
 
 		static void Show(string under)

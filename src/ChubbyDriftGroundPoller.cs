@@ -74,7 +74,7 @@ public class ChubbyDriftGroundPoller : MonoBehaviour
 		int index = -1;
 		// Forgets the last pick at a difficulty change, because that index belongs to the previous
 		// list.
-		if(_previousIndex == _easyThreshold || _previousIndex == _mediumThreshold)
+		if(_currentOffsetMulitplier == _easyThreshold || _currentOffsetMulitplier == _mediumThreshold)
 			_previousIndex = -1;
 
 		// Difficulty follows the tile count: tiles 0–5 are easy, 6–11 medium, and later tiles

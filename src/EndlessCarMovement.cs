@@ -104,7 +104,8 @@ public class EndlessCarMovement : MonoBehaviour
             if (OnObstacleCollision  != null)
             {
 				// Stops the sideways tween so the car stays where it hit.
-				_tweener.Pause();
+				if (_tweener != null)
+					_tweener.Pause();
 				_tweener = null;
                 OnObstacleCollision();
             }

@@ -67,6 +67,10 @@ public class MiniGameBackgroundInstantiator : MonoBehaviour {
 		{
 			Transform child = transform.GetChild(i);
 
+			// Rows already in a pool stay there once.
+			if (!child.gameObject.activeSelf)
+				continue;
+
 			child.gameObject.SetActive(false);
 
 			if (Mathf.Approximately(child.position.x, this.xLeft))
@@ -117,9 +121,8 @@ public class MiniGameBackgroundInstantiator : MonoBehaviour {
 		{
 			Transform child = transform.GetChild(i);
 
-			// Rows more than yMin below the camera are recycled. This only checks position, not
-			// whether the child is already inactive.
-			if (child.position.y < this.cameraTransform.position.y + yMin)
+			// Rows in use more than yMin below the camera are recycled.
+			if (child.gameObject.activeSelf && child.position.y < this.cameraTransform.position.y + yMin)
 			{
 				child.gameObject.SetActive(false);
 

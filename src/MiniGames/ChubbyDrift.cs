@@ -133,11 +133,10 @@ namespace MiniGames
 			_movement.update(deltaTime);
 			if(_playerAlive)
 			{
+				// Survival time, what the achievements below receive.
+				_survivalTime += deltaTime;
 				if(_tutorialPassed == false)
 				{
-					// Survival time only accumulates while the tutorial flag is false, and it is
-					// what the achievements below receive.
-					_survivalTime += deltaTime;
 					_movement.MovePlayerTutorial(3, deltaTime);
 				}
 				else

@@ -98,9 +98,9 @@ namespace MiniGames
 			}
 		}
 
-		public static void StartGame(MiniGameBase.GameDoneHandler OnGameDone)
+		public static UniRx.IObservable<MiniGameBase> StartGame(MiniGameBase.GameDoneHandler OnGameDone)
 		{
-			StartGame ("MiniGame_CollectDiamonds", OnGameDone);
+			return StartGame ("MiniGame_CollectDiamonds", OnGameDone);
 		}
 
 		protected override bool IsCharacterAlive ()

@@ -172,7 +172,7 @@ namespace MiniGames
 
             // Captured once so _resetDiamonds can undo the height and spread changes each
             // challenge makes before the next one is laid out.
-            diamondSInitial = diamondR.transform.position;
+            diamondSInitial = DiamondSet.transform.position;
             diamondLInitial = diamondL.transform.localPosition;
             diamondTInitial = diamondT.transform.localPosition;
             diamondRInitial = diamondR.transform.localPosition;

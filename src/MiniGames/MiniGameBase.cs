@@ -153,10 +153,9 @@ namespace MiniGames
 		}
 
 		/// <summary>
-		/// Lower-case name, so Unity does not call this as the OnDestroy message; nothing shown
-		/// invokes it.
+		/// Unity's OnDestroy message: restores the music, the render texture and the frame rate.
 		/// </summary>
-		private void onDestroy()
+		private void OnDestroy()
 		{
 			Music.Deactivate();
 
