@@ -191,18 +191,18 @@ namespace Host.Setup
 			// Obstacles: rocks (x, y) and diamonds (x, y) laid out on a tile.
 			drift.ObstaclesEasyPrefabs = new List<GameObject>
 			{
-				Obstacle("EasyLeft", rock, diamond, new[] { -2f, 4f }, new[] { 1.5f, 4f }),
-				Obstacle("EasyRight", rock, diamond, new[] { 2f, 4f }, new[] { -1.5f, 4f }),
+				Obstacle("EasyLeft", rock, diamond, new[] { -3f, 4f }, new[] { 0f, 2f, 0f, 4f, 0f, 6f }),
+				Obstacle("EasyRight", rock, diamond, new[] { 3f, 4f }, new[] { 0f, 2f, 0f, 4f, 0f, 6f }),
 			};
 			drift.ObstaclesMediumPrefabs = new List<GameObject>
 			{
-				Obstacle("MediumLeft", rock, diamond, new[] { -2.5f, 2f, -1f, 6f }, new[] { 1.5f, 3f, 2f, 6f }),
-				Obstacle("MediumRight", rock, diamond, new[] { 2.5f, 2f, 1f, 6f }, new[] { -1.5f, 3f, -2f, 6f }),
+				Obstacle("MediumLeft", rock, diamond, new[] { -3f, 2f, 3f, 6f }, new[] { 0f, 2f, 0f, 6f }),
+				Obstacle("MediumRight", rock, diamond, new[] { 3f, 2f, -3f, 6f }, new[] { 0f, 4f }),
 			};
 			drift.ObstaclesHardPrefabs = new List<GameObject>
 			{
-				Obstacle("HardMiddle", rock, diamond, new[] { 0f, 2f, -2.5f, 6f, 2.5f, 6f }, new[] { -2f, 2f, 0f, 6f }),
-				Obstacle("HardSides", rock, diamond, new[] { -2f, 2f, 2f, 2f, 0f, 6f }, new[] { 0f, 2f, 2f, 6f }),
+				Obstacle("HardMiddle", rock, diamond, new[] { 0f, 4f, -3f, 2f, 3f, 6f }, new[] { -1.5f, 2f, 1.5f, 6f }),
+				Obstacle("HardSides", rock, diamond, new[] { -1.5f, 2f, 1.5f, 6f }, new[] { 0f, 4f }),
 			};
 			drift.TutorialPrefab = EngineStandIn.BuildAsset(() =>
 			{
