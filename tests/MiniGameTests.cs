@@ -134,18 +134,24 @@ public class MiniGameTests
 		// Tutorial (four turns) and play: turn back near the edges until two diamonds are taken, then drift into a wall.
 		ChubbyDriftMovement movement = UnityEngine.Object.FindObjectOfType<ChubbyDriftMovement>();
 		FieldInfo moveLeft = typeof(ChubbyDriftMovement).GetField("_moveLeft", BindingFlags.NonPublic | BindingFlags.Instance);
-		for (int i = 0; i < 60 * 120 && Score() < 2 && Game().MinigameGUIComponent.GetComponentInChildren<MiniWinScreen>() == null; i++)
+		FieldInfo alive = typeof(ChubbyDrift).GetField("_playerAlive", BindingFlags.NonPublic | BindingFlags.Instance);
+		int aliveFrames = 0;
+		for (int i = 0; i < 60 * 120 && (bool)alive.GetValue(Game()); i++)
 		{
 			float x = movement.transform.position.x;
 			bool left = (bool)moveLeft.GetValue(movement);
-			if ((x > 0.8f && !left) || (x < -0.8f && left))
+			if (Score() < 2 && ((x > 0.8f && !left) || (x < -0.8f && left)))
 				Press(0.5f);
 			EngineStandIn.RunFrame();
+			if (!Game().GamePaused && (bool)alive.GetValue(Game()))
+				aliveFrames++;
 		}
 		Assert.True(UnityEngine.PlayerPrefs.HasKey("minigame_ChubbyDrift_tutorialPassed"));
 		int won = Score();
 		Assert.True(won >= 2, "diamonds: " + won);
 		FinishAtWinScreen();
+		// The drift achievements get the whole time survived, the tutorial's and the run's.
+		Assert.InRange(GameDataService.Instance.getAchievementStep("a_drift30"), aliveFrames / 60 - 1, aliveFrames / 60 + 1);
 
 		Assert.Equal(won, GameDataService.Data.Diamonds);
 		Assert.Equal(2, GameDataService.EnergyCount);
