@@ -149,11 +149,12 @@ public class MiniGameTests
 		Assert.True(UnityEngine.PlayerPrefs.HasKey("minigame_ChubbyDrift_tutorialPassed"));
 		int won = Score();
 		Assert.True(won >= 2, "diamonds: " + won);
-		FinishAtWinScreen();
+		FinishAtWinScreen(watchVideo: true);
 		// The drift achievements get the whole time survived, the tutorial's and the run's.
 		Assert.InRange(GameDataService.Instance.getAchievementStep("a_drift30"), aliveFrames / 60 - 1, aliveFrames / 60 + 1);
 
-		Assert.Equal(won, GameDataService.Data.Diamonds);
+		// Doubled by the rewarded video.
+		Assert.Equal(2 * won, GameDataService.Data.Diamonds);
 		Assert.Equal(2, GameDataService.EnergyCount);
 		Assert.Empty(errors);
 	}
@@ -307,14 +308,19 @@ public class MiniGameTests
 		}
 	}
 
-	/// <summary>Waits for the win screen and taps its next button; the game fades out and reports.</summary>
-	static void FinishAtWinScreen()
+	/// <summary>Waits for the win screen (watches its video) and taps its next button; the game fades out and reports.</summary>
+	static void FinishAtWinScreen(bool watchVideo = false)
 	{
 		for (int i = 0; i < 60 * 60 && Game().MinigameGUIComponent.GetComponentInChildren<MiniWinScreen>() == null; i++)
 			EngineStandIn.RunFrame();
 		MiniWinScreen screen = Game().MinigameGUIComponent.GetComponentInChildren<MiniWinScreen>();
 		Assert.NotNull(screen);
 		EngineStandIn.RunSeconds(2f);
+		if (watchVideo)
+		{
+			screen.UI_WatchVideoAdDoubleEarnings();
+			EngineStandIn.RunSeconds(2f);
+		}
 		screen._NextLevelButtonPressed();
 		screen._NextLevelButtonPressed();
 		EngineStandIn.RunSeconds(1f);

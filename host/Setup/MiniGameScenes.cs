@@ -9,6 +9,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using Garvetra.Unity.Audio;
+using Garvetra.Unity.Localization;
 using MiniGames;
 using TouchScript;
 using UnityEngine;
@@ -43,6 +44,7 @@ namespace Host.Setup
 		static T Root<T>(float cameraSize, Vector3 cameraPosition) where T : MiniGameBase
 		{
 			GameObject root = new GameObject("MiniGame");
+			T game = root.AddComponent<T>();
 			Camera camera = Child(root, "Camera").AddComponent<Camera>();
 			camera.orthographic = true;
 			camera.orthographicSize = cameraSize;
@@ -60,7 +62,6 @@ namespace Host.Setup
 			countdown.Audio_Countdown1 = new AudioUnit();
 			countdown.Audio_Countdown2 = new AudioUnit();
 
-			T game = root.AddComponent<T>();
 			game.AudioCollectDiamond = new AudioUnit();
 			game.AudioEnd = new AudioUnit();
 			game.AudioDie = new AudioUnit();
@@ -342,8 +343,10 @@ namespace Host.Setup
 			SetField(dialog, "energyCount", Label(go, "Energy"));
 			dialog.energyIcon = Ui(go, "EnergyIcon").GetComponent<RectTransform>();
 			Button car = ButtonTo(go, "PlayEndlessCarButton", dialog, "_button_playEndlessCarPressed", 1);
+			Label(car.gameObject, "Text", "MINIGAMES_DIALOG_PLAY_TRIPPLE_LANE").gameObject.AddComponent<LocalizedText>();
 			dialog.endlessIcon = car.GetComponent<RectTransform>();
 			Button drift = ButtonTo(go, "PlayChubbyDriftButton", dialog, "_button_playChubbyDriftPressed", 1);
+			Label(drift.gameObject, "Text", "MINIGAMES_DIALOG_PLAY_CHUBBY_DRIFT").gameObject.AddComponent<LocalizedText>();
 			dialog.driftIcon = drift.GetComponent<RectTransform>();
 			ButtonTo(go, "CloseButton", dialog, "UI_quit");
 			dialog.EnergyIconPrefab = EngineStandIn.BuildAsset(() => new GameObject("EnergyIcon"));
