@@ -384,7 +384,7 @@ namespace Host
 		}
 
 		/// <summary>
-		/// Raises every active PressGesture (or ReleaseGesture) at a point given as fractions of the
+		/// Raises the active PressGestures (or ReleaseGestures) at a point given as fractions of the
 		/// screen (x y, 0..1; the centre when omitted).
 		/// </summary>
 		static void Press(bool press, string arg)
@@ -392,8 +392,20 @@ namespace Host
 			string[] d = arg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 			Vector2 at = new Vector2(d.Length > 0 ? Number(d[0]) : 0.5f, d.Length > 1 ? Number(d[1]) : 0.5f);
 			at = new Vector2(at.x * Screen.width, at.y * Screen.height);
+			// The first TouchScript layer that takes the touch (a minigame's full-screen layer) keeps
+			// it to the gestures under its object.
+			Transform over = null;
+			foreach (TouchScript.Layers.TouchLayer layer in TouchScript.TouchManager.Instance.Layers)
+			{
+				TouchScript.Hit.TouchHit hit;
+				if (layer != null && layer.isActiveAndEnabled && layer.Hit(at, out hit) == TouchScript.Layers.LayerHitResult.Hit)
+				{
+					over = hit.Transform;
+					break;
+				}
+			}
 			int raised = 0;
-			foreach (Gesture gesture in UnityEngine.Object.FindObjectsOfType<Gesture>())
+			foreach (Gesture gesture in over != null ? over.GetComponentsInChildren<Gesture>() : UnityEngine.Object.FindObjectsOfType<Gesture>())
 			{
 				bool done = press ? gesture is PressGesture && ((PressGesture)gesture).RaisePress(at)
 					: gesture is ReleaseGesture && ((ReleaseGesture)gesture).RaiseRelease(at);
