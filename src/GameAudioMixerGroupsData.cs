@@ -42,6 +42,10 @@ public class GameAudioMixerGroupsData : ScriptableObject {
     /// The given snapshot supplies only its name, and each mixer is searched for its own snapshot
     /// with that name.
     /// </summary>
+    public static void Transition(AudioMixerSnapshot snapshot) {
+        Transition(snapshot, Instance.DefaultTransitionTime);
+    }
+
     public static void Transition(AudioMixerSnapshot snapshot, float time) {
         AudioMixerSnapshot mixer = null;
         mixer = Instance.MasterMixer.FindSnapshot(snapshot.name);

@@ -1255,6 +1255,8 @@ public class LevelSelection : MonoBehaviour
     public void StopMoveMaincameraUpDownSlowly()
     {
         var arrayList = DOTween.TweensByTarget(slowUpDownTweenTarget);
+        if (arrayList == null)
+            return;
         for (int i = 0; i < arrayList.Count; ++i)
         {
             int iCopy = i;

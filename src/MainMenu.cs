@@ -12,6 +12,7 @@ using GameData_ns;
 
 using Debug = UnityEngine.Debug;
 using System;
+using DG.Tweening;
 
 /*BEGIN external assets*/
 using TouchScript.Gestures;
@@ -108,6 +109,9 @@ public class MainMenu : GarvetraBehaviour
 		for (int i = 0; i < this.buttonsToFadeIn.Length; i++)
 		{
 			RectTransform rt = this.buttonsToFadeIn[i];
+			// A fade-in still running ends first, so the offset starts from the layout position.
+			rt.DOKill(true);
+			Vector2 layoutPosition = rt.anchoredPosition;
 
 			Vector2 fadeFrom = Vector2.zero;
 
@@ -119,6 +123,7 @@ public class MainMenu : GarvetraBehaviour
 			// Each button is moved back along that direction from its current position. The
 			// fade-in runs from this offset to the layout position.
 			rt.anchoredPosition = rt.anchoredPosition - fadeFrom;
+			rt.DOAnchorPos(layoutPosition, 0.6f).SetEase(Ease.OutQuad);
 		}
 	}
 

@@ -150,11 +150,23 @@ public static class SceneTransition {
 			LoadScene("Game",unloadResources);
 		}
 	}
+	public enum Scene
+	{
+		LevelSelection,
+		WheelOfFortune
+	}
+
+	public static void LoadScene(Scene scene)
+	{
+		LoadScene(scene.ToString());
+	}
+
 	public static void LoadScene(string name, bool unloadResources = true, bool showLoadingIndicator = false)
 	{
+		// The loading indicator comes with the covering fade and goes before the load.
 		LoadScene(name, 
-		          () => new GameTransitionType(assetCache.material, assetCache.transitionCanvasPrefab, FadeType.IN), 
-		          () => new GameTransitionType(assetCache.material, assetCache.transitionCanvasPrefab, FadeType.OUT), unloadResources
+		          () => new GameTransitionType(assetCache.material, showLoadingIndicator ? assetCache.transitionCanvasPrefab : null, FadeType.IN), 
+		          () => new GameTransitionType(assetCache.material, null, FadeType.OUT), unloadResources
 		          );
 	}
 
@@ -196,15 +208,6 @@ public static class SceneTransition {
 		Garvetra.Unity.SceneTransition.Transition.LoadScene(name, fadeIn, fadeOut,
 			() =>
 			{
-				if (GameTransitionType.instance != null)
-				{
-                    // Removes the transition object straight away before the next step of the
-                    // load.
-                    UnityEngine.Object.DestroyImmediate(GameTransitionType.instance);
-				}
-			},
-			() =>
-			{
 				// Runs after the new scene is in, so the guard reopens only at the very end.
 				transitionInProgress = false;
 				if (unloadResources)
@@ -212,6 +215,15 @@ public static class SceneTransition {
 
 				GC.Collect();
 				DialogBase.ResetLayerOrder();
+			},
+			() =>
+			{
+				if (GameTransitionType.instance != null)
+				{
+                    // Removes the transition object straight away before the next step of the
+                    // load.
+                    UnityEngine.Object.DestroyImmediate(GameTransitionType.instance);
+				}
 			});
 	}
 
@@ -228,6 +240,19 @@ public static class SceneTransition {
 
 		public GameTransitionType(Material mat, GameObject canvasPrefab, FadeType fadeType) : base(mat, fadeType, transitionTime) {
 			this.canvasPrefab = canvasPrefab;
+		}
+
+		public override void Fade(Action onDone) {
+			if (canvasPrefab != null)
+			{
+				// The loading indicator with the next tip of the shuffled list.
+				instance = GameObject.Instantiate(canvasPrefab);
+				GameObject.DontDestroyOnLoad(instance);
+				var tipText = instance.GetComponentInChildren<UnityEngine.UI.Text>();
+				if (tipText != null && localizedTipList.Count > 0)
+					tipText.text = localizedTipList[nextTip++ % localizedTipList.Count];
+			}
+			base.Fade(onDone);
 		}
 	}
 

@@ -37,9 +37,7 @@ public class SubtitleEngine
         // Sort by start time
         _subtitles.Sort(delegate(Subtitle x, Subtitle y)
         {
-            if (x.startTime < y.startTime)
-                return -1;
-            return 1;
+            return x.startTime.CompareTo(y.startTime);
         });
 
         // Verify

@@ -276,7 +276,7 @@ namespace Host.Setup
 			levelRoot = Child(root, "LevelRoot").transform;
 		}
 
-		static GameObject NoEnergyDialogPrefab()
+		internal static GameObject NoEnergyDialogPrefab()
 		{
 			GameObject go = Ui(null, "NoEnergyDialog");
 			go.AddComponent<Canvas>();

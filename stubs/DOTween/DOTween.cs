@@ -47,7 +47,7 @@ namespace DG.Tweening
 			foreach (Tween t in tweens.ToArray())
 			{
 				if (!t.active || !ReferenceEquals(t.target, targetOrId)) continue;
-				t.Kill(complete);
+				t.DoKill(complete);
 				n++;
 			}
 			return n;

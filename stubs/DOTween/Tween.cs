@@ -80,7 +80,7 @@ namespace DG.Tweening
 			{
 				isComplete = true;
 				if (onComplete != null) onComplete();
-				if (autoKill && parent == null) Kill(false);
+				if (autoKill && parent == null) DoKill(false);
 			}
 		}
 
@@ -92,7 +92,7 @@ namespace DG.Tweening
 			Goto(TotalDuration, true);
 		}
 
-		internal void Kill(bool complete)
+		internal void DoKill(bool complete)
 		{
 			if (!active || parent != null) return;
 			if (complete) Complete();

@@ -73,7 +73,9 @@ namespace DG.Tweening
 
 		public static void Kill(this Tween t, bool complete = false)
 		{
-			t.Kill(complete);
+			// DOTween ignores (and only logs) a kill of a null tween.
+			if (t == null) return;
+			t.DoKill(complete);
 		}
 	}
 
