@@ -70,6 +70,12 @@ public class LevelSelectionPopup : DialogBase
 
     public void Setup(string levelName, LevelInfoReadOnly.ScoreReadOnly score)
     {
+        // A level played but never won has its info without a best score.
+        if (score == null)
+        {
+            SetupNoData(levelName);
+            return;
+        }
         Level = levelName;
         LevelText.text = levelName;
         ScoreText.text = score.ScoreTotal.ToString();
