@@ -9,7 +9,6 @@
 using System;
 using System.Globalization;
 using System.Reflection;
-using Garvetra.Unity.Localization;
 using TouchScript.Gestures;
 using TouchScript.Layers;
 using UnityEngine;
@@ -259,8 +258,7 @@ namespace Host.Setup
 			dialog.ProfilePicImage = UiKit.Ui(dialog.LoggedInToFacebook, "Picture").AddComponent<RawImage>();
 			UiKit.ButtonTo(dialog.LoggedInToFacebook, "LogoutButton", dialog, "_button_logoutFacebookPressed");
 			Button languageButton = UiKit.ButtonTo(go, "LanguageButton", dialog, "_button_selectLanguageButtonPressed");
-			dialog.LanguageButtonText = UiKit.Label(languageButton.gameObject, "Text", "SETTINGS_LANGUAGE");
-			dialog.LanguageButtonText.gameObject.AddComponent<LocalizedText>();
+			dialog.LanguageButtonText = UiKit.Label(languageButton.gameObject, "Text", "Language");
 			GameObject panel = UiKit.Ui(go, "LanguagesPanel");
 			dialog.LanguagesPanel = panel.AddComponent<CanvasGroup>();
 			Button[] languageButtons = new Button[Languages.Length];
