@@ -183,7 +183,7 @@ public class WheelOfFortune : MonoBehaviour
                                   GameDataService.Instance.EarnedExtraDiamonds(result.DiamondsCollected);
                                   OnMinigameDone();
                               })
-                   .Subscribe(minigamebase => minigamebase.Display());
+                   .Subscribe(minigamebase => minigamebase.Display(), onMinigameFailed);
     }
 
         
@@ -201,7 +201,14 @@ public class WheelOfFortune : MonoBehaviour
                                                                     GameDataService.Instance.EarnedExtraDiamonds(result.DiamondsCollected);
                                                                     OnMinigameDone();
                                                                 })
-                                                        .Subscribe(minigamebase => minigamebase.Display());
+                                                        .Subscribe(minigamebase => minigamebase.Display(), onMinigameFailed);
+    }
+
+    void onMinigameFailed(Exception ex)
+    {
+        // A minigame that cannot start ends the prize as a finished one.
+        Debug.LogException(ex);
+        OnMinigameDone();
     }
 
     void OnMinigameLaunched()
