@@ -313,10 +313,7 @@ namespace Host.Setup
 			GameObject go = UiKit.Ui(null, name);
 			go.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
 			if (withTip)
-			{
-				UiKit.Label(go, "Loading", "...");
 				UiKit.Label(go, "Tip");
-			}
 			return go;
 		}
 

@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using GameData_ns;
+using Garvetra.Unity.Localization;
+using TouchScript.Gestures;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The LevelSelection scene (map and main menu under LevelSelectionMainMenuTransition), its
+/// dialogs and the WheelOfFortune scene, through the host's own scenes and prefabs.
+/// </summary>
+[Collection("Engine")]
+public class LevelSelectionTests
+{
+	readonly List<string> errors = new List<string>();
+
+	public LevelSelectionTests()
+	{
+		EngineStandIn.Reset();
+		string dir = Path.Combine(Path.GetTempPath(), "level-selection-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		EngineStandIn.DataPath = dir;
+		EngineStandIn.LogMessage += (type, message) =>
+		{
+			if (type == LogType.Exception)
+				errors.Add(message);
+		};
+		Host.Setup.DataScenes.Register();
+		Host.Setup.BoardPrefabs.Register();
+		Host.Setup.GameScene.Register();
+		Host.Setup.LevelSelectionScene.Register();
+		Host.Setup.WheelOfFortuneScene.Register();
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void Controller_OpensOnTheInjectedScreen_AndSwitchesBetweenMenuAndMap(bool showMainMenu)
+	{
+		SceneDataInjection.Set(LevelSelectionMainMenuTransition.KEY_ShowMainMenu, showMainMenu);
+		LoadLevelSelection();
+		Assert.False(SceneDataInjection.Exists(LevelSelectionMainMenuTransition.KEY_ShowMainMenu));
+		AssertShowing(showMainMenu);
+
+		if (showMainMenu)
+			Active("MainMenu/PlayButton").GetComponent<Button>().onClick.Invoke();
+		else
+			Active("LevelSelectionUI/HomeButton").GetComponent<Button>().onClick.Invoke();
+		EngineStandIn.RunSeconds(1f);
+		AssertShowing(!showMainMenu);
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	[Fact]
+	public void Map_ShowsBadgesFromTheSavedData_OpensOpenLevels_AndRefusesLockedOnes()
+	{
+		GameInitialize.Initialize();
+		GameDataService.Instance.RecordGameSession("1", true, 1, 2, 3, 10f);
+		LoadLevelSelection();
+
+		Assert.NotNull(GameObject.Find("/Levels/Level1/stars/Stars2(Clone)"));
+		Assert.NotNull(GameObject.Find("/Levels/Level2/stars/Stars0(Clone)"));
+		Assert.NotNull(GameObject.Find("/Levels/Level2/NextLevelMarker(Clone)"));
+		Assert.NotNull(GameObject.Find("/Levels/Level3/stars/Locked(Clone)"));
+		Assert.Equal("3", GameObject.Find("/Levels/Level3/stars/Locked(Clone)/Number").GetComponent<Text>().text);
+
+		Tap("Level3");
+		Assert.Null(UnityEngine.Object.FindObjectOfType<LevelSelectionPopup>());
+		Assert.Equal(Translator.T("LEVELSELECTION_LEVEL_LOCKED", "3"), UnityEngine.Object.FindObjectOfType<Notification>().NotificationText.text);
+
+		Tap("Level1");
+		LevelSelectionPopup popup = UnityEngine.Object.FindObjectOfType<LevelSelectionPopup>();
+		Assert.Equal("1", popup.Level);
+		Assert.Equal(GameDataService.Data.GetLevel("1").BestScore.ScoreTotal.ToString(), popup.ScoreText.text);
+		Assert.True(popup.Stars[1].activeSelf);
+		Assert.False(popup.Stars[2].activeSelf);
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	[Fact]
+	public void Play_UsesTheGameScene_OrOpensTheNoEnergyDialogWithoutEnergy()
+	{
+		GameInitialize.Initialize();
+		while (GameDataService.Instance.UseEnergy(1)) { }
+		LoadLevelSelection();
+		Tap("Level1");
+		UnityEngine.Object.FindObjectOfType<LevelSelectionPopup>().UI_Play();
+		EngineStandIn.RunSeconds(2f);
+		Assert.Equal("LevelSelection", EngineStandIn.CurrentScene);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<NoEnergyDialog>());
+
+		GameDataService.Instance.AddEnergy(1);
+		UnityEngine.Object.FindObjectOfType<LevelSelectionPopup>().UI_Play();
+		EngineStandIn.RunSeconds(2f);
+		Assert.Equal("Game", EngineStandIn.CurrentScene);
+		Assert.Equal("1", SceneDataInjection.Get<string>("LevelName"));
+	}
+
+	[Fact]
+	public void NoEnergyDialog_BuysEnergyForDiamonds_AndRefusesWhenFullOrShort()
+	{
+		GameInitialize.Initialize();
+		LoadLevelSelection();
+		LevelSelection map = UnityEngine.Object.FindObjectOfType<LevelSelection>();
+		int diamonds = GameDataService.Data.Diamonds;
+
+		// Full energy: refused.
+		map.UI_AddEnergyButtonPressed();
+		EngineStandIn.RunSeconds(1f);
+		NoEnergyDialog dialog = UnityEngine.Object.FindObjectOfType<NoEnergyDialog>();
+		dialog.UI_BuyEnergyButtonPressed();
+		EngineStandIn.RunFrames(2);
+		Assert.Equal(Translator.T("NOTIFICATION_ENERGY_IS_FULL_ALREADY"), LastNotification());
+		Assert.Equal(diamonds, GameDataService.Data.Diamonds);
+
+		GameDataService.Instance.UseEnergy(1);
+		GameDataService.Instance.EarnedExtraDiamonds(60 - diamonds);
+		dialog.UI_BuyEnergyButtonPressed();
+		EngineStandIn.RunSeconds(2f);
+		Assert.Equal(10, GameDataService.Data.Diamonds);
+		Assert.True(GameDataService.Data.IsEnergyMaxedOut);
+
+		// Short of diamonds: refused, and the shop opens.
+		GameDataService.Instance.UseEnergy(1);
+		dialog.UI_BuyEnergyButtonPressed();
+		EngineStandIn.RunSeconds(1f);
+		Assert.Equal(Translator.T("NOTIFICATION_DIAMONDS_NOT_ENOUGH"), LastNotification());
+		Assert.Equal(10, GameDataService.Data.Diamonds);
+		Assert.False(GameDataService.Data.IsEnergyMaxedOut);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<BuyDiamondsDialog>());
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	[Fact]
+	public void Wheel_SpinAppliesThePrizeUnderThePointer_AndLocksTheWheel()
+	{
+		GameInitialize.Initialize();
+		GameDataService.Instance.UseEnergy(1);
+		Assert.True(GameDataService.Instance.WheelUnlocked);
+		int diamonds = GameDataService.Data.Diamonds;
+		EngineStandIn.LoadScene("WheelOfFortune");
+		EngineStandIn.RunFrames(3);
+		Wheel wheel = UnityEngine.Object.FindObjectOfType<Wheel>();
+		int prize = 0;
+		Action<int> onDone = wheel.OnDone;
+		wheel.OnDone = p => { prize = p; onDone(p); };
+
+		wheel.Spin(0.789f);
+		Assert.False(GameDataService.Instance.WheelUnlocked);
+		Assert.True(GameDataService.Instance.NextWheelSpin > DateTime.UtcNow);
+		EngineStandIn.RunSeconds(10f);
+
+		// Segment 7 (100 diamonds) stops under the pointer.
+		Assert.Equal(7, prize);
+		Transform segment = GameObject.Find("/Wheel/Segment7").transform;
+		Assert.True((segment.position - GameObject.Find("/Pointer").transform.position).magnitude < 0.7f);
+		Assert.Equal(diamonds + 100, GameDataService.Data.Diamonds);
+		Assert.Equal(Translator.T("WOF_100_DIAMONDS"), UnityEngine.Object.FindObjectOfType<RewardDialog>().RewardText.text);
+
+		// Locked until the next spin time: a second spin does nothing.
+		wheel.Spin(1f);
+		Assert.Equal(0f, wheel.GetSpeedScale());
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	[Fact]
+	public void SceneTransition_KeepsItsGuardClosedUntilTheNewSceneHasFadedIn()
+	{
+		GameInitialize.Initialize();
+		SceneTransition.LoadScene("Licenses");
+		int frames = 0;
+		while (EngineStandIn.CurrentScene != "Licenses" && frames++ < 600)
+			EngineStandIn.RunFrame();
+		Assert.Equal("Licenses", EngineStandIn.CurrentScene);
+
+		// Asked during the fade-in of the new scene: dropped.
+		SceneTransition.LoadScene("SceneSelector");
+		EngineStandIn.RunSeconds(3f);
+		Assert.Equal("Licenses", EngineStandIn.CurrentScene);
+		Assert.True(UnityEngine.Object.FindObjectsOfType<Text>().Length > 2);
+
+		SceneTransition.LoadScene("SceneSelector");
+		EngineStandIn.RunSeconds(3f);
+		Assert.Equal("SceneSelector", EngineStandIn.CurrentScene);
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	void LoadLevelSelection()
+	{
+		EngineStandIn.LoadScene("LevelSelection");
+		EngineStandIn.RunSeconds(1f);
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	void AssertShowing(bool mainMenu)
+	{
+		Assert.Equal(mainMenu, Active("MainMenu") != null);
+		Assert.Equal(!mainMenu, Active("LevelSelectionUI") != null);
+		// The levels are parked at the sides while the menu shows, at home on the map.
+		float x = GameObject.Find("/Levels/Level1").transform.position.x;
+		if (mainMenu)
+			Assert.Equal(-4f, x);
+		else
+			Assert.True(Mathf.Abs(x) < 1f, "Level1 at x " + x);
+	}
+
+	static GameObject Active(string path)
+	{
+		GameObject go = GameObject.Find("/" + path);
+		return go != null && go.activeInHierarchy ? go : null;
+	}
+
+	static void Tap(string level)
+	{
+		GameObject.Find("/Levels/" + level).GetComponent<TapGesture>().RaiseTap(Vector2.zero);
+		EngineStandIn.RunSeconds(1f);
+	}
+
+	static string LastNotification()
+	{
+		Notification[] all = UnityEngine.Object.FindObjectsOfType<Notification>();
+		return all[all.Length - 1].NotificationText.text;
+	}
+}
