@@ -135,6 +135,32 @@ public class LevelSelectionTests
 	}
 
 	[Fact]
+	public void Settings_AppliesItsToggles_AndSwitchesTheLanguage()
+	{
+		SceneDataInjection.Set(LevelSelectionMainMenuTransition.KEY_ShowMainMenu, true);
+		LoadLevelSelection();
+		Active("MainMenu/SettingsButton").GetComponent<Button>().onClick.Invoke();
+		EngineStandIn.RunSeconds(1f);
+		SettingsDialog dialog = UnityEngine.Object.FindObjectOfType<SettingsDialog>();
+		bool music = Settings.MusicEnabled;
+		dialog.ToggleMusic.isOn = !music;
+		Assert.Equal(!music, Settings.MusicEnabled);
+
+		// The clone's own language buttons mark the chosen one; the menu's texts follow.
+		dialog._button_selectLanguageButtonPressed();
+		EngineStandIn.RunSeconds(1f);
+		dialog.LanguageButtons.German.onClick.Invoke();
+		dialog._button_selectLanguageButtonPressed();
+		EngineStandIn.RunSeconds(1f);
+		Assert.Equal("de", Translator.Instance.CurrentLanguage);
+		Assert.Equal(1, dialog.LanguageButtons.German.GetComponent<ImageTK2D>().spriteId);
+		Assert.Equal(0, dialog.LanguageButtons.English.GetComponent<ImageTK2D>().spriteId);
+		Assert.Equal(Translator.T("MAINMENU_WHEELOFFORTUNE_SPIN"), Active("MainMenu/WheelOfFortuneButton/Text").GetComponent<Text>().text);
+		Translator.Instance.SetLanguage("en", true);
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	[Fact]
 	public void Wheel_SpinAppliesThePrizeUnderThePointer_AndLocksTheWheel()
 	{
 		GameInitialize.Initialize();

@@ -410,6 +410,14 @@ namespace UnityEngine
 		{
 			if (value == null) return null;
 			Type type = value.GetType();
+			// The references inside a serializable struct point at the clones too, as in Unity.
+			if (type.IsValueType && !type.IsPrimitive && !type.IsEnum && IsSerializableClass(type))
+			{
+				object copy = s_MemberwiseClone.Invoke(value, null);
+				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+					if (!f.FieldType.IsValueType) f.SetValue(copy, Remap(f.GetValue(value), map, copied));
+				return copy;
+			}
 			if (type.IsValueType || value is string) return value;
 			object m;
 			if (map.TryGetValue(value, out m)) return m;
