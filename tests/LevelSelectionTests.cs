@@ -44,6 +44,13 @@ public class LevelSelectionTests
 		LoadLevelSelection();
 		Assert.False(SceneDataInjection.Exists(LevelSelectionMainMenuTransition.KEY_ShowMainMenu));
 		AssertShowing(showMainMenu);
+		// The menu moves the camera slowly; the map scrolls it to the next level (level 1).
+		float y = Camera.main.transform.position.y;
+		EngineStandIn.RunSeconds(3f);
+		if (showMainMenu)
+			Assert.NotEqual(y, Camera.main.transform.position.y);
+		else
+			Assert.Equal(-7f, Camera.main.transform.position.y, 2);
 
 		if (showMainMenu)
 			Active("MainMenu/PlayButton").GetComponent<Button>().onClick.Invoke();
@@ -97,6 +104,29 @@ public class LevelSelectionTests
 		EngineStandIn.RunSeconds(2f);
 		Assert.Equal("Game", EngineStandIn.CurrentScene);
 		Assert.Equal("1", SceneDataInjection.Get<string>("LevelName"));
+	}
+
+	[Fact]
+	public void Shop_ShowsItsOffers_AnswersPurchasesUnpaid_AndGivesDiamondsForAVideo()
+	{
+		GameInitialize.Initialize();
+		LoadLevelSelection();
+		UnityEngine.Object.FindObjectOfType<LevelSelection>().UI_ShopButtonPressed();
+		EngineStandIn.RunSeconds(1f);
+		BuyDiamondsDialog shop = UnityEngine.Object.FindObjectOfType<BuyDiamondsDialog>();
+		Assert.Equal("5000", shop.FirstBuyDiamonds.text);
+		Assert.Equal("200", shop.ThirdBuyDiamonds.text);
+		int diamonds = GameDataService.Data.Diamonds;
+		Assert.Equal(diamonds.ToString(), shop.DiamondsCount.text);
+
+		shop.UI_FirstBuy();
+		EngineStandIn.RunSeconds(2f);
+		Assert.Equal(diamonds, GameDataService.Data.Diamonds);
+
+		shop.UI_WatchVideo();
+		EngineStandIn.RunSeconds(3f);
+		Assert.Equal(diamonds + 10, GameDataService.Data.Diamonds);
+		Assert.Equal((diamonds + 10).ToString(), shop.DiamondsCount.text);
 	}
 
 	[Fact]
