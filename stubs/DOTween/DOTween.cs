@@ -60,13 +60,13 @@ namespace DG.Tweening
 			return false;
 		}
 
-		// The stand-in answers an empty list (not null) when nothing tweens the target.
+		// As DOTween: null when nothing tweens the target.
 		public static List<Tween> TweensByTarget(object target, bool playingOnly = false)
 		{
 			List<Tween> list = new List<Tween>();
 			foreach (Tween t in tweens)
 				if (t.active && ReferenceEquals(t.target, target) && (!playingOnly || t.isPlaying)) list.Add(t);
-			return list;
+			return list.Count > 0 ? list : null;
 		}
 
 		internal static float LerpFloat(float a, float b, float t) { return a + (b - a) * t; }
