@@ -31,6 +31,7 @@ public class LevelSelectionTests
 		Host.Setup.DataScenes.Register();
 		Host.Setup.BoardPrefabs.Register();
 		Host.Setup.GameScene.Register();
+		Host.Setup.CutsceneScenes.Register();
 		Host.Setup.LevelSelectionScene.Register();
 		Host.Setup.WheelOfFortuneScene.Register();
 	}
@@ -84,6 +85,12 @@ public class LevelSelectionTests
 		Assert.Equal(GameDataService.Data.GetLevel("1").BestScore.ScoreTotal.ToString(), popup.ScoreText.text);
 		Assert.True(popup.Stars[1].activeSelf);
 		Assert.False(popup.Stars[2].activeSelf);
+
+		// While the popup shows, its blocking layer is the first to take a touch.
+		Assert.IsType<BlockingLayer>(TouchScript.TouchManager.Instance.Layers[0]);
+		popup.UI_quit();
+		EngineStandIn.RunSeconds(1f);
+		Assert.DoesNotContain(TouchScript.TouchManager.Instance.Layers, layer => layer is BlockingLayer);
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
 
@@ -187,6 +194,34 @@ public class LevelSelectionTests
 		Assert.Equal(0, dialog.LanguageButtons.English.GetComponent<ImageTK2D>().spriteId);
 		Assert.Equal(Translator.T("MAINMENU_WHEELOFFORTUNE_SPIN"), Active("MainMenu/WheelOfFortuneButton/Text").GetComponent<Text>().text);
 		Translator.Instance.SetLanguage("en", true);
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	[Fact]
+	public void CutscenesList_PlaysTheIntro_ThenReturnsToTheMenuWithTheListOpen()
+	{
+		SceneDataInjection.Set(LevelSelectionMainMenuTransition.KEY_ShowMainMenu, true);
+		LoadLevelSelection();
+		Active("MainMenu/CutscenesButton").GetComponent<Button>().onClick.Invoke();
+		EngineStandIn.RunSeconds(1f);
+		Active("CutscenesDialog(Clone)/List/CutsceneButton").GetComponent<Button>().onClick.Invoke();
+		EngineStandIn.RunSeconds(2f);
+		Assert.Equal("CutsceneIntro", EngineStandIn.CurrentScene);
+
+		// The way back shows the loading indicator with a tip.
+		string tip = null;
+		for (int i = 0; i < 60 * 15 && EngineStandIn.CurrentScene != "LevelSelection"; i++)
+		{
+			EngineStandIn.RunFrame();
+			GameObject indicator = GameObject.Find("/TransitionCanvas(Clone)/Tip");
+			tip = indicator != null ? indicator.GetComponent<Text>().text : tip;
+		}
+		Assert.False(string.IsNullOrEmpty(tip));
+		Assert.Contains(tip, Translator.T("TIPS"));
+		EngineStandIn.RunSeconds(2f);
+		Assert.Null(GameObject.Find("/TransitionCanvas(Clone)"));
+		Assert.NotNull(Active("MainMenu"));
+		Assert.NotNull(Active("CutscenesDialog(Clone)"));
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
 
