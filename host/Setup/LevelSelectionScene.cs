@@ -100,6 +100,7 @@ namespace Host.Setup
 			UiKit.ButtonTo(ui, "HomeButton", map, "UI_MainMenu");
 			UiKit.ButtonTo(ui, "ShopButton", map, "UI_ShopButtonPressed");
 			UiKit.ButtonTo(ui, "AddEnergyButton", map, "UI_AddEnergyButtonPressed");
+			UiKit.ButtonTo(ui, "CommunityLevelsButton", map, "UI_CommunityLevels");
 			map.starPrefabs = new System.Collections.Generic.List<Transform>();
 			for (int stars = 0; stars <= 3; stars++)
 			{
