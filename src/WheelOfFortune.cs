@@ -183,7 +183,7 @@ public class WheelOfFortune : MonoBehaviour
                                   GameDataService.Instance.EarnedExtraDiamonds(result.DiamondsCollected);
                                   OnMinigameDone();
                               })
-                   .Subscribe(minigamebase => minigamebase.Display(), onMinigameFailed);
+                   .Subscribe(minigamebase => minigamebase.Display());
     }
 
         
@@ -201,14 +201,7 @@ public class WheelOfFortune : MonoBehaviour
                                                                     GameDataService.Instance.EarnedExtraDiamonds(result.DiamondsCollected);
                                                                     OnMinigameDone();
                                                                 })
-                                                        .Subscribe(minigamebase => minigamebase.Display(), onMinigameFailed);
-    }
-
-    void onMinigameFailed(Exception ex)
-    {
-        // A minigame that cannot start ends the prize as a finished one.
-        Debug.LogException(ex);
-        OnMinigameDone();
+                                                        .Subscribe(minigamebase => minigamebase.Display());
     }
 
     void OnMinigameLaunched()
