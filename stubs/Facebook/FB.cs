@@ -4,7 +4,8 @@
  * FB_USER_NAME (default "Local Player"). Init and log-in always succeed and answer on the next
  * frame; the log-in is remembered in PlayerPrefs so a later Init finds the user logged in, as the
  * SDK keeps its token. API answers "me" (id, name, first_name, picture) from that user and
- * "me/friends" from the setting FB_FRIENDS ("id[:first name]" entries separated by commas).
+ * "me/friends" from the setting FB_FRIENDS ("id[:first name]" entries separated by commas); the
+ * pictures are the game server stand-in's blank profile picture (GET <server>/API/Picture/<id>).
  */
 using System;
 using System.Collections.Generic;
@@ -103,9 +104,7 @@ namespace Facebook.Unity
 				path = path.Substring(0, q);
 			path = path.TrimEnd('/');
 
-			var picture = new Dictionary<string, object> {
-				{ "data", new Dictionary<string, object> { { "url", string.Empty }, { "is_silhouette", true } } }
-			};
+			var picture = pictureOf(AccessToken.CurrentAccessToken.UserId);
 
 			if (path == "me")
 			{
@@ -129,7 +128,7 @@ namespace Facebook.Unity
 					friends.Add(new Dictionary<string, object> {
 						{ "id", parts[0] },
 						{ "first_name", parts.Length > 1 ? parts[1] : parts[0] },
-						{ "picture", picture }
+						{ "picture", pictureOf(parts[0]) }
 					});
 				}
 				return new FacebookResult(null, null, new Dictionary<string, object> {
@@ -138,6 +137,15 @@ namespace Facebook.Unity
 				});
 			}
 			return new FacebookResult("The Facebook stand-in does not answer " + query, null, null);
+		}
+
+		/// <summary>A user's profile picture, served by the game server stand-in (a blank image).</summary>
+		static Dictionary<string, object> pictureOf(string id)
+		{
+			string url = Online.API.ServerJsonAPI.BaseUrl + "/API/Picture/" + Uri.EscapeDataString(id);
+			return new Dictionary<string, object> {
+				{ "data", new Dictionary<string, object> { { "url", url }, { "is_silhouette", true } } }
+			};
 		}
 	}
 }
