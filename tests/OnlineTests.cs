@@ -242,6 +242,49 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
+	public void EditorUpload_LoggedIn_SendsTheLevel_WhichTheCommunityListShows()
+	{
+		NewInstall("alice");
+		Host.Setup.EditorScene.Register();
+		LogIn();
+		EngineStandIn.LoadScene("Editor");
+		EngineStandIn.RunFrames(3);
+		InGameLevelEditor.EditorController editor = UnityEngine.Object.FindObjectOfType<InGameLevelEditor.EditorController>();
+		Action<int, int> tap = (x, y) =>
+		{
+			Vector3 screen = Camera.main.WorldToScreenPoint(editor.GridTool.GetGridPos(x, y));
+			editor.GetComponent<TouchScript.Gestures.TapGesture>().RaiseTap(new Vector2(screen.x, screen.y));
+			EngineStandIn.RunFrame();
+		};
+		Action<string> click = path =>
+		{
+			GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
+			EngineStandIn.RunFrame();
+		};
+
+		// The character rolls up onto the target in a test play, which verifies the solution.
+		click("Tool Character");
+		tap(1, 1);
+		click("Tool Muffin");
+		tap(1, 5);
+		click("PlayButton");
+		editor.GetComponent<TouchScript.Gestures.FlickGesture>().RaiseFlick(new Vector2(0f, 200f));
+		EngineStandIn.RunSeconds(3f);
+		click("MenuButton");
+		click("UploadButton");
+		GameObject.Find("UploadDialog/Name").GetComponent<InputField>().text = "Up the column";
+		click("UploadDialog/Upload");
+		RunUntil(() => Logged("Level uploaded"), "the upload");
+
+		EngineStandIn.LoadScene("CommunityLevels");
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelItem>() != null, "the newest levels");
+		LevelItem item = UnityEngine.Object.FindObjectOfType<LevelItem>();
+		Assert.Equal("Up the column", item.LevelName.text);
+		Assert.Equal("Local Player", item.CreatorName.text);
+		Assert.Equal("8", item.SizeX.text);
+	}
+
+	[Fact]
 	public void CommunityLevelPopup_WithoutEnergy_OpensTheNoEnergyDialog()
 	{
 		NewInstall("alice");

@@ -146,7 +146,9 @@ namespace Host.Setup
 			ui.uploadDialogGo = Ui(ui.afterSubmit, "UploadDialog");
 			ui.uploadLevelInputField = Ui(ui.uploadDialogGo, "Name").AddComponent<InputField>();
 			SetField(ui, "LevelSubmitButton", ButtonTo(ui.uploadDialogGo, "Upload", ui, "UI_UPLOADDIALOG_UploadPressed"));
-			SetField(ui, "LoadingIndicator", Ui(ui.uploadDialogGo, "Loading"));
+			GameObject loading = Ui(ui.uploadDialogGo, "Loading");
+			loading.SetActive(false);
+			SetField(ui, "LoadingIndicator", loading);
 			ButtonTo(ui.uploadDialogGo, "Close", ui, "UI_UPLOADDIALOG_quit");
 			ui.FacebookDialogGo = Ui(ui.afterSubmit, "FacebookDialog");
 			ButtonTo(ui.FacebookDialogGo, "Login", ui, "UI_MENUDIALOG_loginFacebookPressed");
