@@ -177,6 +177,31 @@ public class MiniGameTests
 	}
 
 	[Fact]
+	public void Wheel_MinigamePrize_StartsItsGame_CreditsItsDiamondsOnce_AndTheWheelGoesOn()
+	{
+		Host.Setup.WheelOfFortuneScene.Register();
+		GameInitialize.Initialize();
+		int diamonds = GameDataService.Data.Diamonds;
+		EngineStandIn.LoadScene("WheelOfFortune");
+		EngineStandIn.RunFrames(3);
+		// With full energy segment 1 is the triple lane game; this spin stops it under the pointer.
+		UnityEngine.Object.FindObjectOfType<Wheel>().Spin(0.7303f);
+		EngineStandIn.RunSeconds(5f);
+		Assert.IsType<EndlessCar>(Game());
+
+		PlayEndlessCar(2);
+		int won = Score();
+		FinishAtWinScreen();
+		Assert.True(won >= 2, "diamonds: " + won);
+		Assert.Equal(diamonds + won, GameDataService.Data.Diamonds);
+		Assert.Null(GameObject.Find("/MiniGame"));
+		// No reward dialog for a minigame; the wheel goes on to its roll-again offer.
+		Assert.Null(UnityEngine.Object.FindObjectOfType<RewardDialog>());
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<WatchAdToRollAgainDialog>());
+		Assert.Empty(errors);
+	}
+
+	[Fact]
 	public void GameScene_MinigameStarterOnTheBoard_StartsItsGame_AndAddsItsDiamondsToTheLevel()
 	{
 		// A board with the character below a triple-lane minigame starter.
