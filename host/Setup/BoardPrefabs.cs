@@ -5,6 +5,7 @@
 using System;
 using System.Reflection;
 using UnityEngine;
+using static Host.Setup.UiKit;
 
 namespace Host.Setup
 {
@@ -131,11 +132,5 @@ namespace Host.Setup
 			return mesh;
 		}
 
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			return go;
-		}
 	}
 }

@@ -12,6 +12,7 @@ using Community;
 using Garvetra.Unity.Audio;
 using UnityEngine;
 using UnityEngine.UI;
+using static Host.Setup.UiKit;
 
 namespace Host.Setup
 {
@@ -48,7 +49,7 @@ namespace Host.Setup
 			canvas.AddComponent<Canvas>().worldCamera = cameraUI;
 			CommunityLevels levels = canvas.AddComponent<CommunityLevels>();
 			levels.CameraUI = cameraUI;
-			levels.MusicDJ = DJ();
+			levels.MusicDJ = DJ("Music/Community");
 
 			GameObject toggles = Ui(canvas, "Toggles");
 			levels.buttonToggleGroup = toggles.AddComponent<ToggleGroup>();
@@ -259,53 +260,5 @@ namespace Host.Setup
 			}
 		}
 
-		// ---- helpers ----
-
-		static Camera NewCamera(string name)
-		{
-			Camera camera = new GameObject(name).AddComponent<Camera>();
-			camera.orthographic = true;
-			camera.transform.position = new Vector3(0f, 0f, -10f);
-			return camera;
-		}
-
-		static MusicManagerDJ DJ()
-		{
-			MusicManagerDJ dj = new MusicManagerDJ();
-			SetField(dj, "Musics", new[] { Resources.Load<AudioClip>("Music/Community") });
-			return dj;
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			return go;
-		}
-
-		static GameObject Ui(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name, typeof(RectTransform));
-			if (parent != null)
-				go.transform.SetParent(parent.transform, false);
-			return go;
-		}
-
-		static Text Label(GameObject parent, string name)
-		{
-			return Ui(parent, name).AddComponent<Text>();
-		}
-
-		static Button ButtonTo(GameObject parent, string name, Component target, string method)
-		{
-			Button button = Ui(parent, name).AddComponent<Button>();
-			OnClickCall.Wire(button, target, method);
-			return button;
-		}
-
-		static void SetField(object target, string name, object value)
-		{
-			target.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-		}
 	}
 }

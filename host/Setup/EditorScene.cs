@@ -14,6 +14,7 @@ using InGameLevelEditor;
 using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.UI;
+using static Host.Setup.UiKit;
 
 namespace Host.Setup
 {
@@ -186,29 +187,5 @@ namespace Host.Setup
 			}
 		}
 
-		static GameObject Ui(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name, typeof(RectTransform));
-			if (parent != null)
-				go.transform.SetParent(parent.transform, false);
-			return go;
-		}
-
-		static Text Label(GameObject parent, string name)
-		{
-			return Ui(parent, name).AddComponent<Text>();
-		}
-
-		static Button ButtonTo(GameObject parent, string name, Component target, string method)
-		{
-			Button button = Ui(parent, name).AddComponent<Button>();
-			OnClickCall.Wire(button, target, method);
-			return button;
-		}
-
-		static void SetField(object target, string name, object value)
-		{
-			target.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-		}
 	}
 }

@@ -15,6 +15,7 @@ using Garvetra.Unity.Audio;
 using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.UI;
+using static Host.Setup.UiKit;
 
 namespace Host.Setup
 {
@@ -63,7 +64,7 @@ namespace Host.Setup
 			controller.CameraMapAlign = align;
 			controller.CameraUI = cameraUI;
 			controller.CameraFX = cameraFX;
-			controller.MusicDJ = DJ();
+			controller.MusicDJ = DJ("Music/Game");
 
 			GameObject canvas = Ui(null, "GameCanvas");
 			canvas.AddComponent<Canvas>().worldCamera = cameraUI;
@@ -180,7 +181,7 @@ namespace Host.Setup
 			screen.StarsAnimator = stars.AddComponent<Animator>();
 			stars.AddComponent<AnimationEventListener>();
 			screen.VillageAnimation = Child(go, "Village").AddComponent<Animation>();
-			screen.MusicDJ = DJ();
+			screen.MusicDJ = DJ("Music/Game");
 			return go;
 		}
 
@@ -346,56 +347,5 @@ namespace Host.Setup
 			return character;
 		}
 
-		// ---- helpers ----
-
-		static Camera NewCamera(string name)
-		{
-			Camera camera = new GameObject(name).AddComponent<Camera>();
-			camera.orthographic = true;
-			camera.transform.position = new Vector3(0f, 0f, -10f);
-			return camera;
-		}
-
-		/// <summary>A music DJ with no tracks (the serialized list is private).</summary>
-		static MusicManagerDJ DJ()
-		{
-			MusicManagerDJ dj = new MusicManagerDJ();
-			SetField(dj, "Musics", new[] { Resources.Load<AudioClip>("Music/Game") });
-			return dj;
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			return go;
-		}
-
-		static GameObject Ui(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name, typeof(RectTransform));
-			if (parent != null)
-				go.transform.SetParent(parent.transform, false);
-			return go;
-		}
-
-		static Text Label(GameObject parent, string name, string text = "")
-		{
-			Text label = Ui(parent, name).AddComponent<Text>();
-			label.text = text;
-			return label;
-		}
-
-		static Button ButtonTo(GameObject parent, string name, Component target, string method)
-		{
-			Button button = Ui(parent, name).AddComponent<Button>();
-			OnClickCall.Wire(button, target, method);
-			return button;
-		}
-
-		static void SetField(object target, string name, object value)
-		{
-			target.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-		}
 	}
 }

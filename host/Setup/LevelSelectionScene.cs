@@ -154,7 +154,7 @@ namespace Host.Setup
 			foreach (string cheat in new[] { "DeleteData", "DeleteAllPlayerPrefs", "TestHeyzapAds", "TestInterstitialAds", "TestRewardedAds",
 				"fillEnergy", "useEnergy", "removeAllDiamonds", "unlockWheelOfFortune", "increaseMaxEnergy", "LoginFacebook", "LogoutFacebook" })
 				UiKit.ButtonTo(debug, cheat, menu, cheat);
-			OnClickArgument.Wire(UiKit.Ui(debug, "addDiamonds").AddComponent<Button>(), menu, "addDiamonds", "100");
+			OnClickCall.Wire(UiKit.Ui(debug, "addDiamonds").AddComponent<Button>(), menu, "addDiamonds", "100");
 			menu.SettingsDialogPrefab = EngineStandIn.BuildAsset(SettingsDialogPrefab);
 			menu.MinigamesDialogPrefab = EngineStandIn.BuildAsset(MiniGameScenes.MinigamesDialogPrefab);
 			menu.CutscenesDialogPrefab = EngineStandIn.BuildAsset(CutscenesDialogPrefab);
@@ -267,7 +267,7 @@ namespace Host.Setup
 			{
 				languageButtons[i] = UiKit.Ui(panel, Languages[i]).AddComponent<Button>();
 				languageButtons[i].gameObject.AddComponent<ImageTK2D>().spriteId = i == 0 ? 1 : 0;
-				OnClickArgument.Wire(languageButtons[i], dialog, "_button_specificLanguageButtonPressed", Languages[i]);
+				OnClickCall.Wire(languageButtons[i], dialog, "_button_specificLanguageButtonPressed", Languages[i]);
 			}
 			panel.SetActive(false);
 			dialog.LanguageButtons = new SettingsDialog.LanguageButtonDefinitions
@@ -345,101 +345,6 @@ namespace Host.Setup
 				UiKit.Label(button, "Text");
 				return button;
 			}).transform;
-		}
-	}
-
-	/// <summary>The plain objects the scene setups of this part are made of.</summary>
-	internal static class UiKit
-	{
-		internal static Camera NewCamera(string name)
-		{
-			Camera camera = new GameObject(name).AddComponent<Camera>();
-			camera.orthographic = true;
-			camera.transform.position = new Vector3(0f, 0f, -10f);
-			return camera;
-		}
-
-		internal static MusicManagerDJ DJ(string clip)
-		{
-			MusicManagerDJ dj = new MusicManagerDJ();
-			SetField(dj, "Musics", new[] { Resources.Load<AudioClip>(clip) });
-			return dj;
-		}
-
-		internal static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			return go;
-		}
-
-		internal static GameObject Ui(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name, typeof(RectTransform));
-			if (parent != null)
-				go.transform.SetParent(parent.transform, false);
-			return go;
-		}
-
-		/// <summary>A dialog's root: a canvas with a canvas group to fade.</summary>
-		internal static GameObject Dialog(string name)
-		{
-			GameObject go = Ui(null, name);
-			go.AddComponent<Canvas>();
-			go.AddComponent<CanvasGroup>();
-			return go;
-		}
-
-		internal static Text Label(GameObject parent, string name, string text = "")
-		{
-			Text label = Ui(parent, name).AddComponent<Text>();
-			label.text = text;
-			return label;
-		}
-
-		internal static Button ButtonTo(GameObject parent, string name, Component target, string method)
-		{
-			Button button = Ui(parent, name).AddComponent<Button>();
-			OnClickCall.Wire(button, target, method);
-			return button;
-		}
-
-		internal static Toggle ToggleTo(GameObject parent, string name, Component target, string method)
-		{
-			Toggle toggle = Ui(parent, name).AddComponent<Toggle>();
-			OnClickCall.Wire(toggle, target, method);
-			return toggle;
-		}
-
-		internal static void SetField(object target, string name, object value)
-		{
-			target.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-		}
-	}
-
-	/// <summary>A button's stored call with a fixed argument, as the inspector's OnClick with a parameter.</summary>
-	public class OnClickArgument : MonoBehaviour
-	{
-		public Component Target;
-		public string Method;
-		public string Argument;
-
-		public static void Wire(Button button, Component target, string method, string argument)
-		{
-			OnClickArgument call = button.gameObject.AddComponent<OnClickArgument>();
-			call.Target = target;
-			call.Method = method;
-			call.Argument = argument;
-		}
-
-		void Awake()
-		{
-			GetComponent<Button>().onClick.AddListener(() =>
-			{
-				MethodInfo method = Target.GetType().GetMethod(Method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-				Type parameter = method.GetParameters()[0].ParameterType;
-				method.Invoke(Target, new[] { Convert.ChangeType(Argument, parameter, CultureInfo.InvariantCulture) });
-			});
 		}
 	}
 }

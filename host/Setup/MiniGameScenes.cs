@@ -14,6 +14,7 @@ using MiniGames;
 using TouchScript;
 using UnityEngine;
 using UnityEngine.UI;
+using static Host.Setup.UiKit;
 
 namespace Host.Setup
 {
@@ -342,10 +343,10 @@ namespace Host.Setup
 			canvas.worldCamera = dialog.CameraUI;
 			SetField(dialog, "energyCount", Label(go, "Energy"));
 			dialog.energyIcon = Ui(go, "EnergyIcon").GetComponent<RectTransform>();
-			Button car = ButtonTo(go, "PlayEndlessCarButton", dialog, "_button_playEndlessCarPressed", 1);
+			Button car = ButtonTo(go, "PlayEndlessCarButton", dialog, "_button_playEndlessCarPressed", "1");
 			Label(car.gameObject, "Text", "MINIGAMES_DIALOG_PLAY_TRIPPLE_LANE").gameObject.AddComponent<LocalizedText>();
 			dialog.endlessIcon = car.GetComponent<RectTransform>();
-			Button drift = ButtonTo(go, "PlayChubbyDriftButton", dialog, "_button_playChubbyDriftPressed", 1);
+			Button drift = ButtonTo(go, "PlayChubbyDriftButton", dialog, "_button_playChubbyDriftPressed", "1");
 			Label(drift.gameObject, "Text", "MINIGAMES_DIALOG_PLAY_CHUBBY_DRIFT").gameObject.AddComponent<LocalizedText>();
 			dialog.driftIcon = drift.GetComponent<RectTransform>();
 			ButtonTo(go, "CloseButton", dialog, "UI_quit");
@@ -374,41 +375,5 @@ namespace Host.Setup
 			return go;
 		}
 
-		// ---- helpers ----
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			return go;
-		}
-
-		static GameObject Ui(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name, typeof(RectTransform));
-			if (parent != null)
-				go.transform.SetParent(parent.transform, false);
-			return go;
-		}
-
-		static Text Label(GameObject parent, string name, string text = "")
-		{
-			Text label = Ui(parent, name).AddComponent<Text>();
-			label.text = text;
-			return label;
-		}
-
-		static Button ButtonTo(GameObject parent, string name, Component target, string method, int argument = 0)
-		{
-			Button button = Ui(parent, name).AddComponent<Button>();
-			OnClickCall.Wire(button, target, method);
-			button.GetComponent<OnClickCall>().Argument = argument;
-			return button;
-		}
-
-		static void SetField(object target, string name, object value)
-		{
-			target.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-		}
 	}
 }
