@@ -111,9 +111,7 @@ namespace Host.Setup
 
 		static GameObject CommunityLevelPopupPrefab()
 		{
-			GameObject go = Ui(null, "CommunityLevelPopup");
-			go.AddComponent<Canvas>();
-			go.AddComponent<CanvasGroup>();
+			GameObject go = Dialog("CommunityLevelPopup");
 			CommunityLevelPopup popup = go.AddComponent<CommunityLevelPopup>();
 			popup.LevelName = Label(go, "LevelName");
 			popup.CreatorName = Label(go, "CreatorName");
@@ -193,9 +191,7 @@ namespace Host.Setup
 
 		static GameObject SuggestionsPopupPrefab()
 		{
-			GameObject go = Ui(null, "CommunityLevelSuggestionsPopup");
-			go.AddComponent<Canvas>();
-			go.AddComponent<CanvasGroup>();
+			GameObject go = Dialog("CommunityLevelSuggestionsPopup");
 			CommunityLevelSuggestionsPopup popup = go.AddComponent<CommunityLevelSuggestionsPopup>();
 			GameObject list = Ui(go, "Levels");
 			popup.levelsParent = list.GetComponent<RectTransform>();

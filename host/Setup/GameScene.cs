@@ -214,9 +214,7 @@ namespace Host.Setup
 
 		static GameObject PauseMenuPrefab()
 		{
-			GameObject go = Ui(null, "PauseMenu");
-			go.AddComponent<Canvas>();
-			go.AddComponent<CanvasGroup>();
+			GameObject go = Dialog("PauseMenu");
 			PauseMenu menu = go.AddComponent<PauseMenu>();
 			menu.DiamondIconPrefab = EngineStandIn.BuildAsset(() => new GameObject("DiamondIcon"));
 			menu.diamondIcon = Ui(go, "DiamondIcon").GetComponent<RectTransform>();
@@ -238,9 +236,7 @@ namespace Host.Setup
 
 		static GameObject SolutionDialogPrefab()
 		{
-			GameObject go = Ui(null, "SolutionDialog");
-			go.AddComponent<Canvas>();
-			go.AddComponent<CanvasGroup>();
+			GameObject go = Dialog("SolutionDialog");
 			BoardView(go, out CameraAlignWithMap align, out Transform levelRoot);
 			SolutionPlayer player = go.AddComponent<SolutionPlayer>();
 			player.CameraMapAlign = align;
@@ -254,9 +250,7 @@ namespace Host.Setup
 
 		static GameObject GameMechanicsDialogPrefab()
 		{
-			GameObject go = Ui(null, "GameMechanicsDialog");
-			go.AddComponent<Canvas>();
-			go.AddComponent<CanvasGroup>();
+			GameObject go = Dialog("GameMechanicsDialog");
 			BoardView(go, out CameraAlignWithMap align, out Transform levelRoot);
 			GameMechanicsPlayer player = Child(go, "Player").AddComponent<GameMechanicsPlayer>();
 			player.CameraMapAlign = align;
@@ -280,9 +274,7 @@ namespace Host.Setup
 
 		internal static GameObject NoEnergyDialogPrefab()
 		{
-			GameObject go = Ui(null, "NoEnergyDialog");
-			go.AddComponent<Canvas>();
-			go.AddComponent<CanvasGroup>();
+			GameObject go = Dialog("NoEnergyDialog");
 			NoEnergyDialog dialog = go.AddComponent<NoEnergyDialog>();
 			dialog.EnergyDisplay = Label(go, "Energy");
 			dialog.DiamondsDisplay = Label(go, "Diamonds");

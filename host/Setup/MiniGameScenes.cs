@@ -352,28 +352,8 @@ namespace Host.Setup
 			ButtonTo(go, "CloseButton", dialog, "UI_quit");
 			dialog.EnergyIconPrefab = EngineStandIn.BuildAsset(() => new GameObject("EnergyIcon"));
 			dialog.EnergyUsedPrefab = EngineStandIn.BuildAsset(() => new GameObject("EnergyUsed"));
-			dialog.NoEnergyDialogPrefab = EngineStandIn.BuildAsset(NoEnergyDialogPrefab);
+			dialog.NoEnergyDialogPrefab = EngineStandIn.BuildAsset(GameScene.NoEnergyDialogPrefab);
 			return go;
 		}
-
-		static GameObject NoEnergyDialogPrefab()
-		{
-			GameObject go = Ui(null, "NoEnergyDialog");
-			go.AddComponent<Canvas>();
-			go.AddComponent<CanvasGroup>();
-			NoEnergyDialog dialog = go.AddComponent<NoEnergyDialog>();
-			dialog.EnergyDisplay = Label(go, "Energy");
-			dialog.DiamondsDisplay = Label(go, "Diamonds");
-			dialog.DiamondIconPrefab = EngineStandIn.BuildAsset(() => new GameObject("DiamondIcon"));
-			dialog.EnergyIconPrefab = EngineStandIn.BuildAsset(() => new GameObject("EnergyIcon"));
-			dialog.energyIcon = Ui(go, "EnergyIcon").GetComponent<RectTransform>();
-			dialog.diamondIcon = Ui(go, "DiamondIcon").GetComponent<RectTransform>();
-			dialog.BuyEnergWithDiamondsButton = ButtonTo(go, "BuyEnergyButton", dialog, "UI_BuyEnergyButtonPressed");
-			dialog.buyIcon = dialog.BuyEnergWithDiamondsButton.GetComponent<RectTransform>();
-			ButtonTo(go, "WatchVideoButton", dialog, "UI_WatchVideoButtonPressed");
-			ButtonTo(go, "CloseButton", dialog, "UI_quit");
-			return go;
-		}
-
 	}
 }
