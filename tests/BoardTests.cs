@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using EntityTypes;
@@ -87,6 +88,20 @@ class BoardRun
 		Host.Setup.BoardPrefabs.Register();
 		// The factory table is static and holds the prefabs it loaded; each test starts afresh.
 		typeof(LevelInstantiator).GetField("factories", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+	}
+
+	/// <summary>Reset, with an empty data folder and the engine's exceptions collected in errors.</summary>
+	public static void Reset(string dataFolderName, List<string> errors)
+	{
+		Reset();
+		string dir = Path.Combine(Path.GetTempPath(), dataFolderName + "-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		EngineStandIn.DataPath = dir;
+		EngineStandIn.LogMessage += (type, message) =>
+		{
+			if (type == LogType.Exception)
+				errors.Add(message);
+		};
 	}
 }
 

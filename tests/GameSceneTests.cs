@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using GameData_ns;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,18 +17,8 @@ public class GameSceneTests
 
 	public GameSceneTests()
 	{
-		EngineStandIn.Reset();
-		string dir = Path.Combine(Path.GetTempPath(), "game-scene-tests-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
-		EngineStandIn.DataPath = dir;
-		EngineStandIn.LogMessage += (type, message) =>
-		{
-			if (type == LogType.Exception)
-				errors.Add(message);
-		};
-		typeof(LevelInstantiator).GetField("factories", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		BoardRun.Reset("game-scene-tests", errors);
 		Host.Setup.DataScenes.Register();
-		Host.Setup.BoardPrefabs.Register();
 		Host.Setup.GameScene.Register();
 	}
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using GameData_ns;
 using Garvetra.Unity.Localization;
 using TouchScript.Gestures;
@@ -19,17 +18,8 @@ public class LevelSelectionTests
 
 	public LevelSelectionTests()
 	{
-		EngineStandIn.Reset();
-		string dir = Path.Combine(Path.GetTempPath(), "level-selection-tests-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
-		EngineStandIn.DataPath = dir;
-		EngineStandIn.LogMessage += (type, message) =>
-		{
-			if (type == LogType.Exception)
-				errors.Add(message);
-		};
+		BoardRun.Reset("level-selection-tests", errors);
 		Host.Setup.DataScenes.Register();
-		Host.Setup.BoardPrefabs.Register();
 		Host.Setup.GameScene.Register();
 		Host.Setup.CutsceneScenes.Register();
 		Host.Setup.LevelSelectionScene.Register();

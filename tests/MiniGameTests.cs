@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using GameData_ns;
@@ -23,18 +22,8 @@ public class MiniGameTests
 
 	public MiniGameTests()
 	{
-		EngineStandIn.Reset();
-		string dir = Path.Combine(Path.GetTempPath(), "minigame-tests-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
-		EngineStandIn.DataPath = dir;
-		EngineStandIn.LogMessage += (type, message) =>
-		{
-			if (type == LogType.Exception)
-				errors.Add(message);
-		};
-		typeof(LevelInstantiator).GetField("factories", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		BoardRun.Reset("minigame-tests", errors);
 		Host.Setup.DataScenes.Register();
-		Host.Setup.BoardPrefabs.Register();
 		Host.Setup.GameScene.Register();
 		Host.Setup.MiniGameScenes.Register();
 	}
