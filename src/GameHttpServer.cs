@@ -9,15 +9,10 @@ public class GameHttpServer : MonoBehaviour
 	Garvetra.HttpServer.IHttpServer httpServer = new Garvetra.HttpServer.HttpServer();
 	Garvetra.UdpBroadcast.IUdpBroadcast udbBroadcast = new Garvetra.UdpBroadcast.UdpBroadcast(15000);
 	
-	private void Start()
-	{
-		StartCoroutine(BroadcastUdp());
-	}
-	
 	IEnumerator BroadcastUdp()
 	{
 		var broadcastData = System.Text.Encoding.ASCII.GetBytes("TelnoVioBroadcast");
-		// Broadcasts every 2 seconds for as long as this object runs coroutines.
+		// Broadcasts every 2 seconds while this component is enabled.
 		while (true)
 		{
 			udbBroadcast.Send(broadcastData);
@@ -43,11 +38,13 @@ public class GameHttpServer : MonoBehaviour
 			return mux.Handle(request);
 		};
 		httpServer.Start(8080);
+		StartCoroutine(BroadcastUdp());
 	}
 	
 	private void OnDisable()
 	{
 		httpServer.Stop();
+		StopAllCoroutines();
 	}
 
 	private void Update()

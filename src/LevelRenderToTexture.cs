@@ -104,6 +104,7 @@ public class LevelRenderToTexture : IDisposable
                         }
                         catch (Exception e)
                         {
+                            renderToTexture.Dispose();
                             observer.OnError(e);
                             return;
                         }

@@ -350,6 +350,23 @@ public class EditorTests : IDisposable
 		Assert.Empty(errors);
 	}
 
+	[Fact]
+	public void Connections_AnExitOnAPieceOfAnotherTypeIsABrokenLink()
+	{
+		Level level = LevelLoaderJSON.Load("{\"Entities\":[{\"Type\":10,\"X\":4,\"Y\":2,\"Extras\":{\"ExitPosition\":\"6,9\",\"TunnelDirection\":\"up\"}},{\"Type\":0,\"X\":6,\"Y\":9}],\"MapSizeX\":8,\"MapSizeY\":12}");
+		EditorConnections connections = new EditorConnections();
+		connections.MakeConnections(level);
+		Assert.Empty(connections.GetConnectionsList());
+		Assert.Equal(EntityType.TUNNEL, connections.GetBrokenConnectionEntities().Single().Type);
+	}
+
+	[Fact]
+	public void SolutionSave_WritesIntoANewSolutionsFolder()
+	{
+		new EditorSolution().SaveLevelSolutionToFile("mine");
+		Assert.True(File.Exists(Path.Combine(dataDir, "levelSolutions", "mine.json")));
+	}
+
 	// ---- helpers ----
 
 	/// <summary>Character at 1,1 below the target at 1,5 (a block behind it), and a linked tunnel pair.</summary>

@@ -130,6 +130,35 @@ public class GarvetraLibraryTests
     }
 
     [Fact]
+    public void HttpServer_AClientResetMidRequestLeavesTheServerAnswering()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+
+        var server = new HttpServer();
+        server.ProcessClient = request => new HttpResponse("test", 200, "text/plain");
+        server.Start(port);
+        try
+        {
+            using (var dropped = new TcpClient())
+            {
+                dropped.Connect(IPAddress.Loopback, port);
+                dropped.GetStream().Write(System.Text.Encoding.ASCII.GetBytes("GET /test HTTP/1.1\r\n"));
+                dropped.LingerState = new LingerOption(true, 0);
+            }
+            System.Threading.Thread.Sleep(200);
+            using (var client = new HttpClient())
+                Assert.Equal("test", Get(server, client, "http://127.0.0.1:" + port + "/test").Content.ReadAsStringAsync().Result);
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
+
+    [Fact]
     public void UdpBroadcast_SendsToTheAddressFromTheSetting()
     {
         Environment.SetEnvironmentVariable(Garvetra.UdpBroadcast.UdpBroadcast.AddressSetting, "127.0.0.1");

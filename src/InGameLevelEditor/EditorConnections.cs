@@ -121,10 +121,10 @@ namespace InGameLevelEditor
                         continue;
                     }
 
-                    if (entitiesOnTheOtherCell[0].Type != entitiesOnThisCell[0].Type)
+                    if (entitiesOnTheOtherCell[0].Type != entitiesOnThisCell[0].Type) //if exit position holds an entity of another type, then it is considered as broken connection
                     {
-                        // shouldnt happen
-                        throw new Exception("there is a bug  in the connection making code");
+                        addBrokenConnection(entitiesOnThisCell[0]);
+                        continue;
                     }
 
                     if (existsInConnections(entitiesOnTheOtherCell[0]) && !existsInConnections(entitiesOnThisCell[0]))

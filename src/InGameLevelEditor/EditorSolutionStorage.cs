@@ -23,8 +23,9 @@ namespace InGameLevelEditor
         {
             string jsonSolutionData = CommandSerializerToJSON.SaveToJSON(commandsToSave);
             string pathToFile = Path.Combine(pathToSolutions, solutionName + ".json");
-            // The folder is not created here, so the write fails if it does not exist yet; an
-            // existing file with the same name is overwritten.
+            // The folder is created if it does not exist yet; an existing file with the same name is
+            // overwritten.
+            Directory.CreateDirectory(pathToSolutions);
             File.WriteAllText(pathToFile, jsonSolutionData);
 
             if (companyInternal)

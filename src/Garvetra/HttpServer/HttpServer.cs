@@ -79,6 +79,8 @@ namespace Garvetra.HttpServer
         {
             listener = new TcpListener(IPAddress.Any, port);
             listener.Start();
+            // Clear a stop signal that an earlier Stop left set
+            serverStopEvent.Reset();
             // Start the polling thread
             clientPollThread = new Thread(threadClientPoll);
             clientPollThread.Start();
@@ -95,7 +97,12 @@ namespace Garvetra.HttpServer
                     {
                         break;
                     }
-                    new Thread(() => { threadHttpClient(client); }).Start();
+                    new Thread(() =>
+                    {
+                        try { threadHttpClient(client); }
+                        // A client that disconnects or resets mid-request is closed here, with its stream
+                        catch (System.IO.IOException) { client.Close(); }
+                    }).Start();
                 }
                 else if (serverStopEvent.WaitOne(2))
                 {
@@ -163,6 +170,7 @@ namespace Garvetra.HttpServer
                 }
 
                 string response;
+                byte[] dataBytes = null;
                 // Wait for it to be done
                 if (task.resultDone.WaitOne(60000))
                 {
@@ -174,11 +182,12 @@ namespace Garvetra.HttpServer
                         response += "Content-Type: " + task.result.ContentType + "\r\n";
                         if (task.result.DataString != null)
                         {
-                            response += "Content-Length: " + task.result.DataString.Length + "\r\n";
+                            response += "Content-Length: " + Encoding.UTF8.GetByteCount(task.result.DataString) + "\r\n";
                         }
                         else if (task.result.DataBytes != null)
                         {
                             response += "Content-Length: " + task.result.DataBytes.Length + "\r\n";
+                            dataBytes = task.result.DataBytes;
                         }
                         response += "\r\n";
                         if (task.result.DataString != null)
@@ -200,11 +209,11 @@ namespace Garvetra.HttpServer
                 }
 
                 // Sending actual response
-                byte[] responseBytes = Encoding.ASCII.GetBytes(response);
+                byte[] responseBytes = Encoding.UTF8.GetBytes(response);
                 stream.Write(responseBytes, 0, responseBytes.Length);
-                if (task.result.DataBytes != null)
+                if (dataBytes != null)
                 {
-                    stream.Write(task.result.DataBytes, 0, task.result.DataBytes.Length);
+                    stream.Write(dataBytes, 0, dataBytes.Length);
                 }
                 stream.Flush();
             }
