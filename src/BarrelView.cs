@@ -59,10 +59,10 @@ internal class BarrelView : EntityViewBehaviour {
 
 		var barrel = entity as EntityTypes.Barrel;
 
-		// The DirectionalComponent handler is not removed here.
 		entity.GetComponent<EntityTypes.RollingComponent>().OnStartedMove -= BarrelView_OnStartedMove;
 		entity.GetComponent<EntityTypes.RollingComponent>().OnStoppedMove -= BarrelView_OnStoppedMove;
 		barrel.OnDirectionChanged -= barrel_OnDirectionChanged;
+		entity.GetComponent<EntityTypes.DirectionalComponent>().OnDirectionChanged -= BarrelView_OnDirectionChanged;
     }
 
 	private void barrel_OnDirectionChanged (EntityTypes.Barrel.Direction direction) {

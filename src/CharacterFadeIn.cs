@@ -26,6 +26,9 @@ class CharacterFadeIn : EntityViewBehaviour
 	{
 		if (materialRestoreRun != null)
 			materialRestoreRun.Abort();
+		if (materials != null)
+			for (int i = 0; i < materials.Length; i++)
+				Destroy(materials[i]);
 	}
 
 

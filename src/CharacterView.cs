@@ -101,6 +101,10 @@ internal class CharacterView : EntityViewBehaviour, ICharacterListener
     {
       Character character = entity as Character;
       character.OnDie -= character_OnDie;
+      character.OnCollectedDiamond -= character_OnCollectedDiamond;
+      character.OnCollectedStar -= character_OnCollectedStar;
+      entity.GetComponent<RollingComponent>().OnStoppedMove -= rollingComp_OnStoppedMove;
+      character.listener = null;
 
       entity.OnDestroy -= entity_OnDestroy;
     }

@@ -60,14 +60,14 @@ public class ColorableView : EntityViewBehaviour
 
 			colorView = teleporter.ExitEntity.ViewObject.GetComponent<ColorableView>();
 		}
-		// Only logs; the indexing below still runs with an index past the end of the list.
+		// Only logs; later pairs reuse the colours from the start of the list.
 		if (currentColorIndex >= colors.Count)
 		{
 			Debug.LogError("We currently don't support that many teleporters.");
 		}
 
-		Colorize(colors[currentColorIndex]);
-		colorView.Colorize(colors[currentColorIndex]);
+		Colorize(colors[currentColorIndex % colors.Count]);
+		colorView.Colorize(colors[currentColorIndex % colors.Count]);
 		currentColorIndex++;
 	}
 

@@ -59,6 +59,9 @@ public class EntityScaler : EntityViewBehaviour {
     if (needUpdate)
       transform.localScale = newScale;
     else
+    {
       transform.localScale = originalScale;
+      view.OffsetY_local = 0f;
+    }
   }
 }

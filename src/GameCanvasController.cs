@@ -11,11 +11,12 @@ public class GameCanvasController : MonoBehaviour {
     public CameraViewFitUI CameraFitUI;
 
     /// <summary>
-    /// Read once when the component is created; later screen resizes are not seen.
+    /// Read once in Awake; later screen resizes are not seen.
     /// </summary>
-    private float aspectRatio = (float) Screen.width / Screen.height;
+    private float aspectRatio;
 
     void Awake () {
+        aspectRatio = (float) Screen.width / Screen.height;
         // A tolerance of 0.025 accepts ratios from 0.725 to 0.775 as the tablet layout.
         if (Mathf.Abs(aspectRatio-iPadAspectRatio) < 0.025f) {
             //iPad

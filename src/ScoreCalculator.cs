@@ -37,13 +37,13 @@ public struct ScoreCalculator
         int bestMoves = levelStats.BestMoveCount;
         int extraMoves = moveCount - bestMoves;
         // Each move over the best count costs 20 points from a base of 50 moves; matching the best
-        // gives 50 * 20 = 1000, clamped below to 500.
+        // gives 50 * 20 = 1000.
         int recelculatedMoves = WorstMoveCountRange - extraMoves;
 
         scoreMoveCount = (recelculatedMoves) * ScorePerMoveCount;
-        // Clamped to 0..500, so the move part saturates at 500 until the player is more than 25
-        // moves over the best, and reaches 0 at 50 or more extra moves.
-        scoreMoveCount = Math.Max(0, Math.Min(scoreMoveCount, 500));
+        // Clamped to 0..1000, so fewer moves than the best still give 1000, and 50 or more extra
+        // moves give 0.
+        scoreMoveCount = Math.Max(0, Math.Min(scoreMoveCount, 1000));
 
         TimeSpan bestTime = levelStats.BestTime;
         // Seconds over the best time are taken from a 100 second allowance; finishing 30 s over
@@ -51,7 +51,7 @@ public struct ScoreCalculator
         double extraTime = WorstTimeRange.TotalSeconds - (time - bestTime.TotalSeconds);
         // The cast truncates extraTime before the multiply, so 70.9 s counts as 70 and scores 350.
         scoreTime = (int)extraTime * ScorePerTimeSecond;
-        // Same 0..500 clamp as moves: full 500 while within 0 s of the allowance minus 100, zero
+        // Clamped to 0..500: full 500 while within 0 s of the allowance minus 100, zero
         // at 100 s or more over the best.
         scoreTime = Math.Max(0, Math.Min(scoreTime, 500));
     }

@@ -98,6 +98,10 @@ public class SwipeTutorialController : MonoBehaviour
 	public void PlayerStopped(Vector2 pos)
 	{
 		currentPos = pos;
+		if(waitCoroutine != null)
+		{
+			StopCoroutine(waitCoroutine);
+		}
 		waitCoroutine = StartCoroutine(TriggerPlay(pos));
 	}
 

@@ -33,6 +33,10 @@ class TeleportableView : EntityViewBehaviour {
         if (materialRestoreRun != null) {
             materialRestoreRun.Abort();
         }
+        if (materials != null) {
+            for (int i = 0; i < materials.Length; i++)
+                Destroy(materials[i]);
+        }
     }
 
     void teleportable_OnEnter (Action onDone) {
@@ -46,9 +50,10 @@ class TeleportableView : EntityViewBehaviour {
     }
 
     void FlashSprite (bool reverse, Action onDone) {
-        // Materials are built in the first LateUpdate; a teleport before that returns without
-        // calling onDone.
+        // Materials are built in the first LateUpdate; a teleport before that skips the effect and
+        // calls onDone at once.
         if (materials == null) {
+            onDone();
             return;
         }
 

@@ -177,63 +177,64 @@ public class WinScreen : Garvetra.Unity.GarvetraBehaviour
             DOTween.To(() => MovesIcon.color, v => MovesIcon.color = v, moves == 0 ? new Color(1, 1, 1, 0.15f) : new Color(1, 1, 1, 1), 1);
             DOTween.To(() => TimeIcon.color, v => TimeIcon.color = v, time == 0 ? new Color(1, 1, 1, 0.15f) : new Color(1, 1, 1, 1), 1);
 
-            DOTween.To(() => tempStars, v =>
+            _countingSequence.Append(DOTween.To(() => tempStars, v =>
             {
                 StarsText.text = v.ToString();
                 tempStars = v;
-            }, stars, 1);
+            }, stars, 1));
 
-            DOTween.To(() => tempStarsScore, v =>
+            _countingSequence.Join(DOTween.To(() => tempStarsScore, v =>
             {
                 StarsScore.text = v.ToString();
                 tempStarsScore = v;
                 UpdateTotalScore();
-            }, starsScore, 1);
+            }, starsScore, 1));
 
-            // The sequence holds only this callback, so playing it just starts the count sound.
+            // The count sound starts once the stars are counted and stops when the sequence
+            // completes.
             _countingSequence.AppendCallback(() => countSound.Play());
 
 
-            DOTween.To(() => tempDiamonds, v =>
+            _countingSequence.Append(DOTween.To(() => tempDiamonds, v =>
             {
                 DiamondsText.text = v.ToString();
                 tempDiamonds = v;
-            }, diamonds, 1);
+            }, diamonds, 1));
 
-            DOTween.To(() => tempDiamondsScore, v =>
+            _countingSequence.Join(DOTween.To(() => tempDiamondsScore, v =>
             {
                 DiamondsScore.text = v.ToString();
                 tempDiamondsScore = v;
                 UpdateTotalScore();
-            }, diamondsScore, 1);
+            }, diamondsScore, 1));
 
 
-            DOTween.To(() => tempMoves, v =>
+            _countingSequence.Append(DOTween.To(() => tempMoves, v =>
             {
                 MovesText.text = v.ToString();
                 tempMoves = v;
-            }, moves, 1);
+            }, moves, 1));
 
-            DOTween.To(() => tempMovesScore, v =>
+            _countingSequence.Join(DOTween.To(() => tempMovesScore, v =>
             {
                 MovesScore.text = v.ToString();
                 tempMovesScore = v;
                 UpdateTotalScore();
-            }, movesScore, 1);
+            }, movesScore, 1));
 
 
-            DOTween.To(() => tempTime, v =>
+            _countingSequence.Append(DOTween.To(() => tempTime, v =>
             {
                 TimeText.text = v.ToString();
                 tempTime = v;
-            }, (int)time, 1);
+            }, (int)time, 1));
 
-            DOTween.To(() => tempTimeScore, v =>
+            _countingSequence.Join(DOTween.To(() => tempTimeScore, v =>
             {
                 TimeScore.text = v.ToString();
                 tempTimeScore = v;
                 UpdateTotalScore();
-            }, timeScore, 1);
+            }, timeScore, 1));
 
             // Alternates the stripe alpha between 1 and 0.5 each time the screen is shown.
             float backgroundStripesTargetAlpha = BackgroundStripes.color.a == 1.0f ? 0.5f : 1.0f;

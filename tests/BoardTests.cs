@@ -262,6 +262,32 @@ public class BoardTests
 	}
 
 	[Fact]
+	public void Tunnel_WithScaleData_LiftsTheRollerOnlyWhileItIsNear()
+	{
+		BoardRun.Reset();
+		var level = Board((0, 0, LevelData.EntityType.CHARACTER), (4, 1, LevelData.EntityType.BLOCK));
+		level.AddEntity(2, 0, LevelData.EntityType.TUNNEL).Extras = new LevelData.TunnelExtras(new MapPosition(4, 4), MapDirection.LEFT);
+		level.AddEntity(4, 4, LevelData.EntityType.TUNNEL).Extras = new LevelData.TunnelExtras(new MapPosition(2, 0), MapDirection.DOWN);
+		var run = new BoardRun(level);
+		foreach (Tunnel tunnel in run.All<Tunnel>())
+		{
+			EntityScaleData data = tunnel.ViewObject.AddComponent<EntityScaleData>();
+			data.Scale = 0.5f;
+			data.OffsetY = 0.5f;
+		}
+		EntityView view = run.Character.ViewObject.GetComponent<EntityView>();
+		Vector3 scale = run.Character.ViewObject.transform.localScale;
+		float lifted = 0f;
+		run.Character.Roll(MapDirection.RIGHT);
+		Assert.True(run.RunUntil(() => { lifted = Mathf.Max(lifted, view.OffsetY_local); return run.Character.IsReadyRoll(); }, 5f));
+		run.Step(1);
+		Assert.Equal(new Vector2(4, 2), run.Character.Position);
+		Assert.True(lifted > 0f);
+		Assert.Equal(0f, view.OffsetY_local);
+		Assert.Equal(scale, run.Character.ViewObject.transform.localScale);
+	}
+
+	[Fact]
 	public void Teleporters_InstantKeepsTheRollOtherStopsAtTheExit()
 	{
 		BoardRun.Reset();

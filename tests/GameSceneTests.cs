@@ -31,7 +31,14 @@ public class GameSceneTests
 		Assert.Equal("1", controller.CanvasController.GetCanvasData().DiamondCountText.text);
 		Roll(KeyCode.RightArrow);
 		Roll(KeyCode.DownArrow);
-		EngineStandIn.RunSeconds(4f);
+		// The win screen's ribbon has landed: the scores count up one after another, and a touch
+		// finishes the count.
+		WinScreen screen = UnityEngine.Object.FindObjectOfType<WinScreen>();
+		Assert.Equal("0", screen.MovesScore.text);
+		EngineStandIn.Touch(new Vector2(10, 10), TouchPhase.Began);
+		EngineStandIn.RunFrame();
+		// Three moves, the level's best count: the full move score.
+		Assert.Equal("1000", screen.MovesScore.text);
 
 		LevelInfoReadOnly level = GameDataService.Data.GetLevel("1");
 		Assert.True(level.IsFinished);
@@ -41,7 +48,7 @@ public class GameSceneTests
 		Assert.Equal(2, GameDataService.Data.GetNextLevel());
 		Assert.Equal(3, GameDataService.EnergyCount);
 		var score = new ScoreCalculator(1, 1, 3, controller.GamePlayTime, ScoreCalculator.GetScoreInfo("1"));
-		Assert.Equal(score.Score.ToString(), UnityEngine.Object.FindObjectOfType<WinScreen>().TotalScore.text);
+		Assert.Equal(score.Score.ToString(), screen.TotalScore.text);
 	}
 
 	[Fact]

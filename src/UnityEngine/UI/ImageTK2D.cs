@@ -207,12 +207,12 @@ namespace UnityEngine.UI
             positions[2] = new Vector3(rect.x + rect.width, rect.y + rect.height, 0.0f);
             positions[3] = new Vector3(rect.x + rect.width, rect.y, 0.0f);
             
-            // The loop runs sd.positions.Length times over four-element arrays, so it expects a
-            // definition with four vertices. When positions is null, no vertices are added and
-            // nothing is drawn.
+            // The loop covers at most the four corners, so a definition with more vertices (diced
+            // or custom geometry) draws as one quad from its first four uvs. When positions is
+            // null, no vertices are added and nothing is drawn.
             if (sd.positions != null)
             {
-                for (int i = 0; i < sd.positions.Length; ++i)
+                for (int i = 0; i < sd.positions.Length && i < positions.Length; ++i)
                 {
                     int j = indices[i];
                     uiVertex.position = positions[i];
