@@ -24,6 +24,7 @@ public class AutoScrollToTargetLevel : MonoBehaviour
     {
 
         if (_tweener != null) _tweener.Kill(false);
+        _tweener = null;
     }
   
     public bool isScrolling()
@@ -47,13 +48,14 @@ public class AutoScrollToTargetLevel : MonoBehaviour
 
         _tweener.Kill(false);
 
-        _tweener = transform.DOMoveY(target.y, delay).SetEase(Ease.OutQuad).SetDelay(0.2f);
+        _tweener = transform.DOMoveY(target.y, delay).SetEase(Ease.OutQuad).SetDelay(0.2f).OnComplete(() => _tweener = null);
 
     }
 
     public void SnapToPosition(Vector3 pos)
     {
         _tweener.Kill(false);
+        _tweener = null;
         // Only Y is set; X and Z are kept.
         transform.position = new Vector3(transform.position.x, pos.y, transform.position.z);
     }

@@ -49,6 +49,8 @@ public class GyroscopeOffset : MonoBehaviour {
 
   void OnDisable() {
     DOTween.Kill(this);
+    // The next OnEnable fades in again from zero.
+    effect = 0.0f;
 
     transform.localPosition = initialPos;
 

@@ -1410,6 +1410,7 @@ public class LevelSelection : MonoBehaviour
         var e = Instantiate(NoEnergyDialogPrefab) as GameObject;
         var shopBuy = e.GetComponent<NoEnergyDialog>();
         shopBuy.Setup(cameraUI);
+        shopBuy.OnFadeOutComplete += () => Destroy(e);
         shopBuy.FadeIn(null);
     }
 

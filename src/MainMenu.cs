@@ -104,7 +104,7 @@ public class MainMenu : GarvetraBehaviour
 
 		// One random unit direction is shared by all buttons; only the distance differs per
 		// button, between 80 and 200 units.
-		Vector2 fromPosition2D = UnityEngine.Random.insideUnitCircle;
+		Vector2 fromPosition2D = UnityEngine.Random.insideUnitCircle.normalized;
 
 		for (int i = 0; i < this.buttonsToFadeIn.Length; i++)
 		{

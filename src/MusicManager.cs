@@ -60,6 +60,12 @@ public class MusicManager : GarvetraBehaviourSingleton<MusicManager>
     {
         if (currentSource == null || !this.currentSource.isPlaying)
         {
+            if (currentSource == null)
+            {
+                // After StopMusic source1 may be faded out or still fading: it plays at full volume.
+                source1.DOKill();
+                source1.volume = 1;
+            }
             source1.clip = clip;
             source1.Play();
             currentSource = source1;
@@ -163,8 +169,19 @@ public class MusicManager : GarvetraBehaviourSingleton<MusicManager>
 	{
 		if (currentSource != null)
 		{
-			currentSource.DOKill();
-			currentSource.DOFade(0, defaultCrossfadeTime).SetEase(Ease.Linear);
+			// Both sources fade out and stop, and the end-of-track crossfade and any crossfade under
+			// way end, so the music stays stopped until it is played again.
+			if (this.internalCrossfadeCoroutine != null)
+			{
+				this.StopCoroutine(this.internalCrossfadeCoroutine);
+			}
+			foreach (AudioSource source in new[] { source1, source2 })
+			{
+				source.DOKill();
+				source.DOFade(0, defaultCrossfadeTime).SetEase(Ease.Linear).OnComplete(source.Stop);
+			}
+			crossfading = forceCrossfade = false;
+			currentSource = null;
 		}
 	}
     #endregion

@@ -40,8 +40,8 @@ public class MusicManagerDJ
     /// </summary>
     public void Activate()
     {
-        //No music manager, no need to cycle
-        if (MusicManager.Instance == null)
+        //No music manager or no music, no need to cycle
+        if (MusicManager.Instance == null || this.Musics.Length == 0)
         {
             return;
         }

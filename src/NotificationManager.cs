@@ -102,7 +102,7 @@ public class NotificationManager : GarvetraBehaviourSingleton<NotificationManage
 
             // Only overlap the message if there ares more messages in the queue
             // We don't really want to overlap the last message with another.
-            float displayTime = this.notificationsQueue.Count > 1 ? data.displayTime * 0.7f : data.displayTime;
+            float displayTime = this.notificationsQueue.Count > 0 ? data.displayTime * 0.7f : data.displayTime;
             this.notification.Tag = data.tag;
             this.notification.Notify(data.text, displayTime);
         }

@@ -103,8 +103,8 @@ public class SubtitleEngine
 
                 // These are recomputed for the new index so that a caption whose start already
                 // passed opens in this same call rather than one frame later. After _finished is
-                // set, the index stays on the last caption, which has already ended, so nothing
-                // reopens.
+                // set, the index stays on the last caption, which has already ended, and the check
+                // below keeps it from reopening.
                 hasPassedStart = _subtitles[_currentIndex].startTime < _currentTime;
                 hasPassedEnd = _subtitles[_currentIndex].endTime < _currentTime;
             }
@@ -112,7 +112,9 @@ public class SubtitleEngine
 
         if (!_isDisplaying)
         {
-            if (hasPassedStart && !hasPassedEnd)
+            // A caption whose whole window passed within one step still opens, and ends on the
+            // next step, so the captions after it are reached.
+            if (hasPassedStart && !_finished)
             {
                 _isDisplaying = true;
                 OnNew(_currentIndex);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using GameData_ns;
 using Garvetra.Unity.Localization;
 using TouchScript.Gestures;
@@ -267,6 +268,81 @@ public class LevelSelectionTests
 		EngineStandIn.RunSeconds(3f);
 		Assert.Equal("SceneSelector", EngineStandIn.CurrentScene);
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	[Fact]
+	public void MainMenu_FadeInAgainWhileFading_EndsWithTheButtonsInTheirPlaces()
+	{
+		SceneDataInjection.Set(LevelSelectionMainMenuTransition.KEY_ShowMainMenu, true);
+		LoadLevelSelection();
+		EngineStandIn.RunSeconds(1f);
+		MainMenu menu = UnityEngine.Object.FindObjectOfType<MainMenu>();
+		Vector2[] layout = Array.ConvertAll(menu.buttonsToFadeIn, b => b.anchoredPosition);
+		menu.FadeIn();
+		EngineStandIn.RunSeconds(0.3f);
+		menu.FadeIn();
+		EngineStandIn.RunSeconds(1f);
+		for (int i = 0; i < layout.Length; i++)
+			Assert.True((layout[i] - menu.buttonsToFadeIn[i].anchoredPosition).magnitude < 0.01f, menu.buttonsToFadeIn[i].name);
+	}
+
+	[Fact]
+	public void Music_StopMusicStaysStoppedUntilADJPlaysAgain_AndADJWithoutMusicLeavesItPlaying()
+	{
+		GameInitialize.Initialize();
+		AudioSource[] sources = MusicManager.Instance.GetComponents<AudioSource>();
+		FieldInfo musics = typeof(MusicManagerDJ).GetField("Musics", BindingFlags.NonPublic | BindingFlags.Instance);
+		var dj = new MusicManagerDJ();
+		musics.SetValue(dj, new[] { AudioClip.Create("track", 441000, 1, 44100, false) });
+		dj.Activate();
+		EngineStandIn.RunSeconds(1f);
+		MusicManager.Instance.StopMusic();
+		// Past the 10 s track's end-of-track crossfade.
+		EngineStandIn.RunSeconds(9f);
+		Assert.DoesNotContain(sources, s => s.isPlaying);
+
+		// A level restarted after a loss activates its DJ again.
+		dj.Activate();
+		EngineStandIn.RunSeconds(1f);
+		Assert.Contains(sources, s => s.isPlaying && s.volume == 1f);
+		var empty = new MusicManagerDJ();
+		musics.SetValue(empty, new AudioClip[0]);
+		empty.Activate();
+		EngineStandIn.RunSeconds(1f);
+		Assert.Contains(sources, s => s.isPlaying && s.volume == 1f);
+	}
+
+	[Fact]
+	public void AutoScroll_IsScrollingOnlyUntilItsTweenEndsOrStops()
+	{
+		var scroll = new GameObject("Camera").AddComponent<AutoScrollToTargetLevel>();
+		scroll.ScrollToTargetLevel(new Vector3(0f, 16f, 0f));
+		EngineStandIn.RunSeconds(1f);
+		Assert.True(scroll.isScrolling());
+		EngineStandIn.RunSeconds(2f);
+		Assert.Equal(16f, scroll.transform.position.y, 3);
+		Assert.False(scroll.isScrolling());
+
+		scroll.ScrollToTargetLevel(Vector3.zero);
+		EngineStandIn.RunSeconds(1f);
+		scroll.StopScrolling();
+		Assert.False(scroll.isScrolling());
+	}
+
+	[Fact]
+	public void Subtitles_ACaptionWithinOneFrame_StillShows_AndTheNextFollows()
+	{
+		var engine = new SubtitleEngine(new List<SubtitleEngine.Subtitle>
+		{
+			new SubtitleEngine.Subtitle(0.5f, 2f, "second"), new SubtitleEngine.Subtitle(0.105f, 0.11f, "first")
+		});
+		var shown = new List<string>();
+		engine.OnNew = i => shown.Add(engine.GetText(i));
+		engine.OnEnd = i => { };
+		engine.Process();
+		for (int i = 0; i < 60; i++)
+			engine.Step(1f / 60f);
+		Assert.Equal(new[] { "first", "second" }, shown);
 	}
 
 	void LoadLevelSelection()

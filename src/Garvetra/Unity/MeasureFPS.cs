@@ -44,12 +44,13 @@ namespace Garvetra.Unity
             dt += timePassed;
 
             // Example: 61 frames over 1.02 s give 61 / 1.02 ≈ 59.8; the 0.02 s surplus carries
-            // into the next window while the frame count restarts at zero.
+            // into the next window while the frame count restarts at zero. Whole windows of
+            // surplus, after a frame of several seconds, are dropped.
             if (dt > updateDeltaTime)
             {
                 fps = frameCount / dt;
                 frameCount = 0;
-                dt -= updateDeltaTime;
+                dt %= updateDeltaTime;
                 OnCalculated(fps);
             }
         }

@@ -118,11 +118,13 @@ namespace Garvetra.Unity.Localization
         /// </summary>
         public void SetLanguage(string lang, bool affectConfiguration = false)
         {
+            bool loaded = false;
             try
             {
                 TranslationLoader tl = new TranslationLoader(lang);
                 transTable = new Dictionary<string, string>(tl.Translations);
                 currentLanguage = lang;
+                loaded = true;
                 if (affectConfiguration)
                 {
                     Configuration.SetCurrentLocale(lang);
@@ -135,6 +137,13 @@ namespace Garvetra.Unity.Localization
             }
             catch (Exception ex)
             {
+                // A failure after the language loaded (e.g. in a subscriber) keeps that language.
+                if (loaded)
+                {
+                    Debug.LogException(ex);
+                    return;
+                }
+
                 Debug.LogError("Failed parsing JSON in translation file: " + ex.Message);
 
                 string defaultLanguage = Configuration.GetDefaultLocale();
