@@ -83,12 +83,11 @@ public class MinigamesDialog : DialogBase
 		if(minigameActive)
 			return;
 
-		// Energy is deducted first; the game starts only if the deduction succeeds.
+		// Only energy is charged; the game starts only if the deduction succeeds.
 		if(GameDataService.Instance.UseEnergy(cost))
 		{
 			OnMinigameLaunched();
 
-			spendDiamonds(cost);
 			// The game loads only after the icon animation finishes, 2 s here and 1.25 s for
 			// ChubbyDrift.
 			SpawnEnergyFromUIToGame(cost, endlessIcon, delegate
@@ -127,7 +126,6 @@ public class MinigamesDialog : DialogBase
 		{
 			OnMinigameLaunched();
 
-			spendDiamonds(cost);
 			SpawnEnergyFromUIToGame(cost, driftIcon, delegate
 			{
 				Debug.Log("Starting ChubbyDrift!");

@@ -108,9 +108,10 @@ public class MiniGameTests
 	}
 
 	[Fact]
-	public void MinigamesDialog_ChubbyDrift_ChargesEnergy_AndCreditsTheDiamondsWon()
+	public void MinigamesDialog_ChargesEnergyOnly_AndCreditsTheDiamondsWon()
 	{
 		MinigamesDialog dialog = OpenDialog();
+		GameDataService.Instance.EarnedExtraDiamonds(5);
 		Assert.Equal(3, GameDataService.EnergyCount);
 		dialog._button_playChubbyDriftPressed(1);
 		Assert.Equal(2, GameDataService.EnergyCount);
@@ -142,9 +143,16 @@ public class MiniGameTests
 		// The drift achievements get the whole time survived, the tutorial's and the run's.
 		Assert.InRange(GameDataService.Instance.getAchievementStep("a_drift30"), aliveFrames / 60 - 1, aliveFrames / 60 + 1);
 
-		// Doubled by the rewarded video.
-		Assert.Equal(2 * won, GameDataService.Data.Diamonds);
+		// Doubled by the rewarded video; no diamonds charged for the launch.
+		Assert.Equal(5 + 2 * won, GameDataService.Data.Diamonds);
 		Assert.Equal(2, GameDataService.EnergyCount);
+
+		// The other game costs energy only too.
+		dialog._button_playEndlessCarPressed(1);
+		EngineStandIn.RunSeconds(3f);
+		Assert.IsType<EndlessCar>(Game());
+		Assert.Equal(1, GameDataService.EnergyCount);
+		Assert.Equal(5 + 2 * won, GameDataService.Data.Diamonds);
 		Assert.Empty(errors);
 	}
 
@@ -249,6 +257,14 @@ public class MiniGameTests
 		EngineStandIn.RunSeconds(0.3f);
 		Game().GetComponent<ReleaseGesture>().RaiseRelease(Vector2.zero);
 		Assert.True(player.transform.position.y > 1.5f);
+		// A press and release just before landing still jumps once it lands.
+		while (player.transform.position.y > 0.9f)
+			EngineStandIn.RunFrame();
+		Game().GetComponent<PressGesture>().RaisePress(Vector2.zero);
+		EngineStandIn.RunFrame();
+		Game().GetComponent<ReleaseGesture>().RaiseRelease(Vector2.zero);
+		EngineStandIn.RunSeconds(0.2f);
+		Assert.True(player.transform.position.y > 1f, "y: " + player.transform.position.y);
 
 		for (int i = 0; i < 60 * 120 && Game().MinigameGUIComponent.GetComponentInChildren<MiniWinScreen>() == null; i++)
 			EngineStandIn.RunFrame();

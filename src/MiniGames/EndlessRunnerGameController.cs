@@ -418,10 +418,12 @@ namespace MiniGames
                 _jumpStarted = Time.fixedTime;
 
             // jump ended
-            if (_jumpPrefireEnded > _jumpPrefire && _jumpPrefireEnded - _jumpPrefire <= Time.fixedTime - _jumpStarted) {               
+            if (_jumpPrefireEnded > _jumpPrefire && _jumpPrefireEnded - _jumpPrefire <= Time.fixedTime - _jumpStarted
+                && (_jumpStarted > _jumpPrefire || Time.fixedTime - _jumpPrefire >= JumpPrefireTime)) {               
                 // Reached when a buffered press was released before landing and the jump has now
                 // lasted as long as the press was held. For example, a press held 0.3 s in mid-air
-                // gives a 0.3 s jump after landing. All three timestamps go back to unset.
+                // gives a 0.3 s jump after landing. All three timestamps go back to unset, as they
+                // also do once a buffered press has gone JumpPrefireTime without a landing.
                 Player.GetComponent<Rigidbody2D>().gravityScale = _playerGravityScale;
                 _jumpStarted = _jumpPrefireEnded = _jumpPrefire = -1000;
             }
