@@ -249,20 +249,7 @@ public class BoardTests
 	}
 
 	[Fact]
-	public void Tunnel_CarriesToItsPairAndRollsOutOfItsOpening()
-	{
-		BoardRun.Reset();
-		var level = Board((0, 0, LevelData.EntityType.CHARACTER), (4, 1, LevelData.EntityType.BLOCK));
-		level.AddEntity(2, 0, LevelData.EntityType.TUNNEL).Extras = new LevelData.TunnelExtras(new MapPosition(4, 4), MapDirection.LEFT);
-		level.AddEntity(4, 4, LevelData.EntityType.TUNNEL).Extras = new LevelData.TunnelExtras(new MapPosition(2, 0), MapDirection.DOWN);
-		var run = new BoardRun(level);
-		run.Roll(MapDirection.RIGHT);
-		Assert.True(run.RunUntil(() => run.Character.IsReadyRoll(), 5f));
-		Assert.Equal(new Vector2(4, 2), run.Character.Position);
-	}
-
-	[Fact]
-	public void Tunnel_WithScaleData_LiftsTheRollerOnlyWhileItIsNear()
+	public void Tunnel_CarriesToItsPairAndRollsOutOfItsOpening_LiftedOnlyNearScaleData()
 	{
 		BoardRun.Reset();
 		var level = Board((0, 0, LevelData.EntityType.CHARACTER), (4, 1, LevelData.EntityType.BLOCK));
