@@ -36,6 +36,7 @@ public class CommunityLevelSuggestionsPopup : DialogBase
 
 	void OnDestroy() {
 		communintyLevelPopup.OnQuit -= communityLevelPopup_OnQuit;
+		communintyLevelPopup.OnNoEnergy -= communityLevelPopup_OnNoEnergy;
 	}
 
 	void communityLevelPopup_OnQuit()

@@ -63,6 +63,54 @@ public class GarvetraLibraryTests
         Assert.False(store.HasValue("level"));
     }
 
+    [Fact]
+    public void PersistentFileStore_ValueThatCannotBeSerializedLeavesTheLastGoodSave()
+    {
+        string path = Path.Combine(NewTempFolder(), "store.bin");
+        var store = new PersistentFileStore(path);
+        store.SetValue("level", 1);
+        store.Save();
+        store.SetValue("level", 2);
+        store.SetValue("stream", new MemoryStream());
+        store.Save();
+        store.Save();
+        Assert.Equal(1, new PersistentFileStore(path).GetValue("level"));
+
+        store.SaveAsync();
+        System.Threading.Thread.Sleep(300);
+        store.SaveAsync();
+        System.Threading.Thread.Sleep(300);
+        Assert.Equal(1, new PersistentFileStore(path).GetValue("level"));
+    }
+
+    [Fact]
+    public void PersistentFileStore_SaveAfterQueuedSaveAsyncsIsTheOneKept()
+    {
+        string path = Path.Combine(NewTempFolder(), "store.bin");
+        var store = new PersistentFileStore(path);
+        for (int i = 1; i <= 50; i++)
+        {
+            store.SetValue("level", i);
+            store.SaveAsync();
+        }
+        store.SetValue("level", 100);
+        store.Save();
+        System.Threading.Thread.Sleep(500);
+        Assert.Equal(100, new PersistentFileStore(path).GetValue("level"));
+    }
+
+    [Fact]
+    public void PersistentFileStore_OnlyTheOldCopyLeftIsLoaded()
+    {
+        string path = Path.Combine(NewTempFolder(), "store.bin");
+        var store = new PersistentFileStore(path);
+        store.SetValue("level", 1);
+        store.Save();
+        File.Move(path, path + ".old");
+
+        Assert.Equal(1, new PersistentFileStore(path).GetValue("level"));
+    }
+
     static HttpResponseMessage Get(HttpServer server, HttpClient client, string url)
     {
         Task<HttpResponseMessage> request = client.GetAsync(url);

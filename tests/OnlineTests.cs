@@ -333,7 +333,9 @@ public class OnlineTests : IDisposable
 		var refused = Assert.Throws<ServerJsonException>(() => Await(Online.API.Facebook.Login("alice", "local-token-forged")));
 		Assert.Equal(HttpStatusCode.Unauthorized, refused.StatusCode);
 
-		Online.UserData.SetUserIdToken(Online.UserData.UserId, "not-the-token");
+		bool stored = false;
+		Online.UserData.SetUserIdToken(Online.UserData.UserId, "not-the-token", () => stored = true);
+		Assert.True(stored);
 		Win("1");
 		RunUntil(() => Online.UserData.UserId == null, "the credentials to be wiped");
 		EngineStandIn.RunFrames(2);
@@ -361,6 +363,38 @@ public class OnlineTests : IDisposable
 		EngineStandIn.RunSeconds(2f);
 		Assert.True(GameDataService.Data.GetLevel("1").IsFinished);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<WinScreen>());
+	}
+
+	[Fact]
+	public void ServerDownAtLogin_TheLoginIsRetriedOnceTheRetryTimeHasCome()
+	{
+		NewInstall("alice");
+		server.Dispose();
+		SyncManager.Instance.FacebookLogin();
+		RunUntil(() => Logged("Online.API.Facebook.Login error"), "the login error");
+		using (var back = new GameServerStandIn.GameServer(server.Port))
+		{
+			back.Start();
+			// The two minutes to the retry have passed.
+			typeof(SyncManager).GetField("doInitialSyncTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(SyncManager.Instance, DateTime.Now);
+			RunUntil(() => Online.UserData.UserId != null, "the retried login");
+		}
+	}
+
+	[Fact]
+	public void ServerDownAfterLogin_AFailedUploadIsNotSentAgainAtOnce()
+	{
+		NewInstall("alice");
+		LogIn();
+		// The last upload was three minutes ago.
+		typeof(Online.UserData).GetField("lastUploadTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, DateTime.Now.AddMinutes(-3));
+		server.Dispose();
+		lock (log) log.Clear();
+		Win("1");
+		RunUntil(() => { lock (log) return errors.Count > 0; }, "the failed upload");
+		EngineStandIn.RunSeconds(2f);
+		lock (log)
+			Assert.DoesNotContain(log.SkipWhile(m => m != errors[0]), m => m.Contains("Request /API/UserData/SetData"));
 	}
 
 	[Fact]

@@ -343,8 +343,7 @@ public class GameData
 		if (json.ContainsKey("Scores")) {
 			JSONObject scoresObject = json.GetObject("Scores");
 			foreach(KeyValuePair<string, JSONValue> kvp in scoresObject) {
-				// Scores are cast to int, so values beyond int range are cut on load.
-				ret.Scores.Add(kvp.Key, (int)kvp.Value.Number);
+				ret.Scores.Add(kvp.Key, (long)kvp.Value.Number);
 			}
 		}
 		if (json.ContainsKey("IsNewUser")) {

@@ -2,8 +2,8 @@
  * Runs the online session for a Facebook-authenticated player. A Facebook init or a manual login
  * calls doInitialSync, which resolves the server account (GetUserId, then Login or NewUser plus
  * Register) and ends in doSync, moving SyncState from NONE to DONE_IDLE. Update polls every frame:
- * while IsActive it keeps OnlineStatus at LOGGED_IN, reruns the initial sync once a retry time
- * passes, and asks the static UserData class to upload pending changes or pull server data after
+ * it reruns the initial sync once a retry time passes, and while IsActive it keeps OnlineStatus at
+ * LOGGED_IN and asks the static UserData class to upload pending changes or pull server data after
  * ten idle minutes. Every failure resets SyncState to NONE, because doInitialSync only starts from
  * that state; Unauthorized replies log the player out and other errors schedule a retry two
  * minutes later.
@@ -166,7 +166,7 @@ public class SyncManager : Garvetra.Unity.GarvetraBehaviourSingleton<SyncManager
 
 	private void initialSync_networkError()
 	{
-		// Update checks this time only while IsActive is true.
+		// Update checks this time on every frame, also before the first credentials are stored.
 		doInitialSyncTime = DateTime.Now.AddMinutes(2);
 	}
 
@@ -449,21 +449,21 @@ public class SyncManager : Garvetra.Unity.GarvetraBehaviourSingleton<SyncManager
 
 	private void Update()
 	{
+		//Check if we should do initial sync
+		if (doInitialSyncTime != null)
+		{
+			DateTime checkTime = (DateTime)doInitialSyncTime;
+			if (checkTime.CompareTo(DateTime.Now) <= 0)
+			{
+				doInitialSyncTime = null;
+				doInitialSync();
+			}
+		}
+
 		if (IsActive)
 		{
 			OnlineStatus = OnlineStatusEnum.LOGGED_IN;
 
-			//Check if we should do initial sync
-			if (doInitialSyncTime != null)
-			{
-				DateTime checkTime = (DateTime)doInitialSyncTime;
-				if (checkTime.CompareTo(DateTime.Now) <= 0)
-				{
-					doInitialSyncTime = null;
-					doInitialSync();
-				}
-			}
-			
 			//Check if we should upload game data
 			if (!UserData.SyncInProgress && SyncState == SyncStateEnum.DONE_IDLE)
 			{

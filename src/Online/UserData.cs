@@ -208,6 +208,11 @@ public static class UserData
 
 		setUserIdCache(userId, authToken);
 		PlayerPrefs.Save();
+
+		if (onDone != null)
+		{
+			onDone();
+		}
 	}
 
 	public static void ClearAuthenticationData()
@@ -281,6 +286,7 @@ public static class UserData
 							{
 								Debug.LogException(ex);
 								nextSyncAttempt = nextSyncAttempt_ERROR;
+								lastUploadTime = DateTime.Now;
 							}
 		               })
 						   .Subscribe(resp =>

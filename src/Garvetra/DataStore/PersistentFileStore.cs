@@ -14,6 +14,9 @@ namespace Garvetra.DataStore
         private Hashtable values;
         private readonly XOR encryption;
         private object valuesLock = new object ();
+        private static object fileLock = new object ();
+        // The bytes of the newest save; an older one that comes later is not written over them
+        private volatile byte[] latestBytes;
 
         public PersistentFileStore (string FileName)
         {
@@ -97,9 +100,11 @@ namespace Garvetra.DataStore
                     {
                         // For some reason we can't serialize into message from exception is logged.
                         Debug.LogErrorFormat ("Can not serialize: {0}", e.Message);
+                        // The file on disk keeps the last good save
+                        return;
                     }
                     // Get data in an array and save it in async
-                    ThreadPool.QueueUserWorkItem (saveAsync, stream.ToArray ());
+                    ThreadPool.QueueUserWorkItem (saveAsync, latestBytes = stream.ToArray ());
                 }
             }
         }
@@ -121,9 +126,11 @@ namespace Garvetra.DataStore
                     {
                         // For some reason we can't serialize into message from exception is logged.
                         Debug.LogErrorFormat ("Can not serialize: {0}", e.Message);
+                        // The file on disk keeps the last good save
+                        return;
                     }
                     // Get data in an array and save it
-                    save (stream.ToArray ());
+                    save (latestBytes = stream.ToArray ());
                 }
             }
         }
@@ -143,11 +150,18 @@ namespace Garvetra.DataStore
         private void save (object binaryBytesData)
         {
             byte[] bytes = (byte[])binaryBytesData;
-            // encrypt the bytes
-            bytes = encryption.Encrypt (bytes);
-            // Save file
-            storeBackup ();
-            File.WriteAllBytes (filePath, bytes);
+            lock (fileLock)
+            {
+                if (bytes != latestBytes)
+                {
+                    return;
+                }
+                // encrypt the bytes
+                bytes = encryption.Encrypt (bytes);
+                // Save file
+                storeBackup ();
+                File.WriteAllBytes (filePath, bytes);
+            }
         }
 
         private bool restoreBackup ()
@@ -179,7 +193,7 @@ namespace Garvetra.DataStore
 
         public virtual void Load ()
         {
-            if (!File.Exists (filePath))
+            if (!File.Exists (filePath) && !restoreBackup ())
             {
                 lock (valuesLock)
                 {

@@ -15,7 +15,10 @@ namespace Garvetra.DataStoreService
 
         public static void ResetInMemoryService ()
         {
-            inMemoryBytes.Clear ();
+            lock (inMemoryBytes)
+            {
+                inMemoryBytes.Clear ();
+            }
         }
 
         public static IDataStore Get (string filePath)
