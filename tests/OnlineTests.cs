@@ -343,7 +343,7 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void ServerDown_LoginLogsTheErrorAndPlayGoesOn()
+	public void ServerDown_LoginLogsTheErrorPlayGoesOnAndTheLoginIsRetriedWhenItIsBack()
 	{
 		NewInstall("alice");
 		server.Dispose();
@@ -363,15 +363,7 @@ public class OnlineTests : IDisposable
 		EngineStandIn.RunSeconds(2f);
 		Assert.True(GameDataService.Data.GetLevel("1").IsFinished);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<WinScreen>());
-	}
 
-	[Fact]
-	public void ServerDownAtLogin_TheLoginIsRetriedOnceTheRetryTimeHasCome()
-	{
-		NewInstall("alice");
-		server.Dispose();
-		SyncManager.Instance.FacebookLogin();
-		RunUntil(() => Logged("Online.API.Facebook.Login error"), "the login error");
 		using (var back = new GameServerStandIn.GameServer(server.Port))
 		{
 			back.Start();
