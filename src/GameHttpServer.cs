@@ -7,7 +7,7 @@ using System.Collections;
 public class GameHttpServer : MonoBehaviour
 {
 	Garvetra.HttpServer.IHttpServer httpServer = new Garvetra.HttpServer.HttpServer();
-	Garvetra.UdpBroadcast.IUdpBroadcast udbBroadcast = new Garvetra.UdpBroadcast.UdpBroadcast(15000);
+	Garvetra.UdpBroadcast.IUdpBroadcast udpBroadcast = new Garvetra.UdpBroadcast.UdpBroadcast(15000);
 	
 	IEnumerator BroadcastUdp()
 	{
@@ -15,7 +15,7 @@ public class GameHttpServer : MonoBehaviour
 		// Broadcasts every 2 seconds while this component is enabled.
 		while (true)
 		{
-			udbBroadcast.Send(broadcastData);
+			udpBroadcast.Send(broadcastData);
 			yield return new WaitForSeconds(2);
 		}
 	}
