@@ -45,21 +45,21 @@ namespace InGameLevelEditor
 				targetEntity.Extras = extras;
 			}
 
-			string arg1 = Translator.T ("EDITOR_HELPERTEXT_NOWSETTO");
-			string arg2 = string.Empty;
+			string nowSetToText = Translator.T ("EDITOR_HELPERTEXT_NOWSETTO");
+			string minigameName = string.Empty;
 
-			// A type with no case here leaves arg2 empty, so only the prefix is shown.
+			// A type with no case here leaves minigameName empty, so only the prefix is shown.
 			switch (extras.Type) 
 			{
 			case EntityTypes.MinigameStarter.MinigameType.CHUBBY_DRIFT:
-				arg2 = Translator.T ("MINIGAMES_DIALOG_PLAY_CHUBBY_DRIFT");
+				minigameName = Translator.T ("MINIGAMES_DIALOG_PLAY_CHUBBY_DRIFT");
 				break;
 			case EntityTypes.MinigameStarter.MinigameType.TRIPLE_LANE:
-				arg2 = Translator.T ("MINIGAMES_DIALOG_PLAY_TRIPPLE_LANE");
+				minigameName = Translator.T ("MINIGAMES_DIALOG_PLAY_TRIPPLE_LANE");
 				break;
 			}
 
-			return arg1 + " " + arg2.ToUpper ();
+			return nowSetToText + " " + minigameName.ToUpper ();
 		}
 
 		#endregion
