@@ -39,7 +39,7 @@ namespace InGameLevelEditor
             levelHistory = new EditorLevelHistory();
             // Storage gets this object through IEditorLevelLoader, so a level loaded from a file
             // goes through LoadLevel and is recorded in history.
-            levelStorage = new EditorLevelStorage(levelCurrent, (IEditorLevelLoader)this);
+            levelStorage = new EditorLevelStorage(levelCurrent, this);
             Connections = new EditorConnections();
         }
 

@@ -308,7 +308,7 @@ namespace InGameLevelEditor
 
 			for (int i = 0; i < connections.Count; i++) 
 			{
-				GameObject connectionGo = (GameObject) Instantiate (editorConnectionPrefab, Vector3.zero, Quaternion.identity);
+				GameObject connectionGo = Instantiate (editorConnectionPrefab, Vector3.zero, Quaternion.identity);
 				connectionGo.transform.SetParent(_connectionsRoot.transform);
 
 				LineRenderer line = connectionGo.GetComponent<LineRenderer> (); 
