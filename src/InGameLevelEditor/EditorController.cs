@@ -342,8 +342,7 @@ namespace InGameLevelEditor
          
         void IEditorUIHandler.MenuUploadLevelPressed()
         {                                    
-            bool allEntitiesLinked = verifyBeforeSubmit();
-            if (allEntitiesLinked)
+            if (verifyBeforeSubmit())
             {
                 editorUI.ShowSubmitUI(levelController.levelStorage.GetSaveLevelNameSuggestion());
             }

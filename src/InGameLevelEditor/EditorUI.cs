@@ -176,9 +176,7 @@ namespace InGameLevelEditor
 			});
 
 
-			ToolProxy proxy = new ToolProxy (UIFont, b);
-
-			return proxy;
+			return new ToolProxy (UIFont, b);
 		}
 
 		void IEditorToolsLoaderHandler.SetEditorHelperText(string text)
