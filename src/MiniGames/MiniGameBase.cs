@@ -308,11 +308,11 @@ namespace MiniGames
 			// and 1 so mini game touches are resolved through these layers.
 			TouchManager.Instance.AddLayer(cameraLayer, 0);
 
-			FullscreenLayer c = Root.DefaultComponent<FullscreenLayer>();
-			c.Type = FullscreenLayer.LayerType.Camera;
-			c.Camera = GameCamera;
-			c.OrderIndex = -50;
-			TouchManager.Instance.AddLayer(c, 1);
+			FullscreenLayer fullscreenLayer = Root.DefaultComponent<FullscreenLayer>();
+			fullscreenLayer.Type = FullscreenLayer.LayerType.Camera;
+			fullscreenLayer.Camera = GameCamera;
+			fullscreenLayer.OrderIndex = -50;
+			TouchManager.Instance.AddLayer(fullscreenLayer, 1);
 
 			int MINI_GAME_OVERLAY_LAYER = LayerMask.NameToLayer("MiniGameOverlayLayer");
 
@@ -446,13 +446,13 @@ namespace MiniGames
 				{
 					// Games without a tutorial need a CountdownController among this object's
 					// children.
-					CountdownController command = GetComponentInChildren<CountdownController>();
-					command.OnCountdownCompleted = delegate() 
+					CountdownController countdown = GetComponentInChildren<CountdownController>();
+					countdown.OnCountdownCompleted = delegate() 
 					{ 
 						Unpause(); 
 						startTime = Time.time; 
 					};
-					command.Begin();
+					countdown.Begin();
 				}
 			});
 		}
