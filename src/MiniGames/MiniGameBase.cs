@@ -176,7 +176,7 @@ namespace MiniGames
 				GameObject[] objectsInHierarchy = GameObject.FindObjectsOfType<GameObject>();
 				foreach(GameObject go in objectsInHierarchy)
 				{
-					if(go.transform.parent == null && go.name != "MiniGame")
+					if(go.transform.parent == null && go.name != RootObjectName)
 					{
 						Debug.LogError("Mini games can only have on root object in hierarchy with 'MiniGame' name.");
 					}
