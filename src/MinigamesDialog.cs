@@ -188,8 +188,8 @@ public class MinigamesDialog : DialogBase
 			// At most 10 icons fly however large the cost, e.g. a cost of 25 spawns 10.
 			int clampedDiffEnergy = Math.Min(10, diffEnergy);
 			
-			Vector3 spawnPos = (Vector3)IconSpawner.GetScreenSpacePos(CameraUI, energyIcon);
-			Vector3 target = (Vector3)IconSpawner.GetScreenSpacePos(CameraUI, targetRect);
+			Vector3 spawnPos = IconSpawner.GetScreenSpacePos(CameraUI, energyIcon);
+			Vector3 target = IconSpawner.GetScreenSpacePos(CameraUI, targetRect);
 			IconSpawner.Instance.SpawnIcon(EnergyIconPrefab, spawnPos, target, time, clampedDiffEnergy, delegate(GameObject v) {
 				
 				IconSpawner.Instance.SpawnEffect(EnergyUsedPrefab, target);
