@@ -91,18 +91,18 @@ public class EndlessCarGround : MonoBehaviour
 
 			for (int wallSlots = 0; wallSlots < _wallSlots.Count; ++wallSlots) 
 			{
-				GameObject wallEffect = (GameObject)Instantiate(obstacle, 
+				GameObject wallObject = (GameObject)Instantiate(obstacle, 
 				                                                _positions[i * 6 + _wallSlots[wallSlots]] + transform.position + _initOffset,
 				                                                Quaternion.Euler(-45, 0, 0));
-				wallEffect.transform.SetParent(transform);
-			    wallEffect.GetComponentInChildren<tk2dSprite>().HACK_FixBoundsProblem();
+				wallObject.transform.SetParent(transform);
+			    wallObject.GetComponentInChildren<tk2dSprite>().HACK_FixBoundsProblem();
 			}
 
-			GameObject effect = (GameObject)Instantiate(diamond, 
+			GameObject pickup = (GameObject)Instantiate(diamond, 
 			                                            _positions[i * 6 + _freeSlots[0]] + transform.position + _initOffset,
 			                                            Quaternion.Euler(-45, 0, 0));
-			effect.transform.SetParent(transform);
-		    effect.GetComponent<tk2dSprite>().HACK_FixBoundsProblem();
+			pickup.transform.SetParent(transform);
+		    pickup.GetComponent<tk2dSprite>().HACK_FixBoundsProblem();
 		}
 
 		for (int i = 0; i < _positions.Count/6; ++i)
@@ -110,11 +110,11 @@ public class EndlessCarGround : MonoBehaviour
 			// Upper bound exclusive, so rnd is 0 to 2, one of the three lanes of the row above the
 			// wall row.
 			int rnd = UnityEngine.Random.Range(0,3);
-			GameObject effect = (GameObject)Instantiate(diamond, 
+			GameObject pickup = (GameObject)Instantiate(diamond, 
 			                                            _positions[i * 6 + 3 + rnd] + transform.position + _initOffset,
 			                                            Quaternion.Euler(-45, 0, 0));
-			effect.transform.SetParent(transform);
-		    effect.GetComponent<tk2dSprite>().HACK_FixBoundsProblem();
+			pickup.transform.SetParent(transform);
+		    pickup.GetComponent<tk2dSprite>().HACK_FixBoundsProblem();
 		}
 	}
 
