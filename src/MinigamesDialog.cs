@@ -31,7 +31,7 @@ public class MinigamesDialog : DialogBase
 	private bool minigameActive;
 
 	/// <summary>
-	/// Never set in the code shown, so energy updates are never skipped.
+	/// Never set in this class, so energy updates are never skipped.
 	/// </summary>
 	private bool isFalseData;
 
