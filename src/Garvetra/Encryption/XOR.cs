@@ -72,7 +72,7 @@ namespace Garvetra.Encryption
             {
                 return false;
             }
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < signature.Length; i++)
             {
                 if (bytes [i] != signature [i])
                 {
