@@ -163,7 +163,7 @@ namespace Garvetra.Unity.Localization {
         
 
         public IEnumerator<KeyValuePair<string, string>> GetEnumerator() {
-            return (IEnumerator<KeyValuePair<string, string>>) transTable.GetEnumerator();
+            return transTable.GetEnumerator();
         }
 
 
