@@ -248,8 +248,7 @@ namespace Garvetra.DataStore
                 lock (valuesLock)
                 {
                     BinaryFormatter bf = new BinaryFormatter ();
-                    object o = bf.Deserialize (stream);
-                    values = (Hashtable)o;
+                    values = (Hashtable)bf.Deserialize (stream);
                 }
             }
         }
