@@ -202,7 +202,7 @@ namespace EntityTypes
                     break;
             }
 
-            var view = createSimpleEntity<Pipe>(prefab, position, out entity, out viewObject);
+            var pipe = createSimpleEntity<Pipe>(prefab, position, out entity, out viewObject);
 
             // Each direction maps to the two openings set as Direction1 and Direction2: DOWN gives
             // down and left, UP gives up and right, LEFT gives up and left, RIGHT gives down and
@@ -210,20 +210,20 @@ namespace EntityTypes
             switch (dir)
             {
                 case MapDirection.DOWN:
-                    view.Direction1 = MapDirection.DOWN;
-                    view.Direction2 = MapDirection.LEFT;
+                    pipe.Direction1 = MapDirection.DOWN;
+                    pipe.Direction2 = MapDirection.LEFT;
                     break;
                 case MapDirection.UP:
-                    view.Direction1 = MapDirection.UP;
-                    view.Direction2 = MapDirection.RIGHT;
+                    pipe.Direction1 = MapDirection.UP;
+                    pipe.Direction2 = MapDirection.RIGHT;
                     break;
                 case MapDirection.LEFT:
-                    view.Direction1 = MapDirection.UP;
-                    view.Direction2 = MapDirection.LEFT;
+                    pipe.Direction1 = MapDirection.UP;
+                    pipe.Direction2 = MapDirection.LEFT;
                     break;
                 case MapDirection.RIGHT:
-                    view.Direction1 = MapDirection.DOWN;
-                    view.Direction2 = MapDirection.RIGHT;
+                    pipe.Direction1 = MapDirection.DOWN;
+                    pipe.Direction2 = MapDirection.RIGHT;
                     break;
             }
         }
