@@ -26,15 +26,15 @@ namespace EntityTypes {
         /// shocked.
         /// </summary>
         private void processPosition(MapPosition pos) {
-            IList<Entity> entitiesCorrect = WorldView.GetEntities(pos);
-            for (int i = 0; i < entitiesCorrect.Count; i++) {
-                Entity entity = entitiesCorrect[i];
+            IList<Entity> entities = WorldView.GetEntities(pos);
+            for (int i = 0; i < entities.Count; i++) {
+                Entity entity = entities[i];
                 if (entity is Tunnel || entity is Pipe) {
                     return;
                 }
             }
-            for (var i = 0; i < entitiesCorrect.Count; i++) {
-                Entity entity = entitiesCorrect[i];
+            for (var i = 0; i < entities.Count; i++) {
+                Entity entity = entities[i];
                 if (entity == this) {
                     continue;
                 }
