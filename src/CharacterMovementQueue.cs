@@ -15,7 +15,7 @@ public class CharacterMovementQueue {
 		public abstract void Execute(CharacterMovementInterface characterInterface);
 
 		public virtual void Serialize(JSONObject outJson) {
-			outJson.Add ("Time", (double)queuedTime);
+			outJson.Add ("Time", queuedTime);
 			outJson.Add ("Type", this.GetType ().Name);
 		}
 		/// <summary>

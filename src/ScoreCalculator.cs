@@ -26,9 +26,9 @@ public struct ScoreCalculator
         // Diamond score is the collected share of MaxDiamonds scaled to 1000; 3 of 4 gives 750. A
         // level with no countable diamonds awards the full 1000 instead of dividing by zero.
         if(levelStats.MaxDiamonds > 0) {
-            // The casts keep the ratio fractional; integer division would turn every partial
+            // The cast keeps the ratio fractional; integer division would turn every partial
             // collection into 0.
-            scoreDiamonds = (int)((float)diamonds / (float)levelStats.MaxDiamonds * (float)DiamondsTotalScore);
+            scoreDiamonds = (int)((float)diamonds / levelStats.MaxDiamonds * DiamondsTotalScore);
         }
         else {
             scoreDiamonds = DiamondsTotalScore;

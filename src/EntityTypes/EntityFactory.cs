@@ -32,7 +32,7 @@ namespace EntityTypes
         {
             T t = new T();
 
-            viewObject = GameObject.Instantiate(prefab) as GameObject;
+            viewObject = GameObject.Instantiate(prefab);
 
             setupEntityAndView(position, t, viewObject);
 

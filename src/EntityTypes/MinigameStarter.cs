@@ -40,7 +40,7 @@ namespace EntityTypes {
 		public IObservable<MiniGameBase> StartMiniGame(MiniGameBase.GameDoneHandler gdh) {
 			var miniGameType = Type;
 			if (miniGameType == MinigameType.RANDOM) {
-				if ((int)UnityEngine.Random.Range(0, 2) == 0) {
+				if (UnityEngine.Random.Range(0, 2) == 0) {
 					miniGameType = MinigameType.CHUBBY_DRIFT;
 				} else {
 					miniGameType = MinigameType.TRIPLE_LANE;
