@@ -207,14 +207,13 @@ public class LevelManager : IEntityInstantiator
         }
 
         {
-            float delta = deltatime;
             float timestep = 0.05f;
             float acc = 0f;
             // Splits the frame into steps of at most 0.05 seconds: a delta of 0.12 runs updates of
             // 0.05, 0.05 and 0.02, and a zero delta runs none.
-            while (acc < delta)
+            while (acc < deltatime)
             {
-                entityManager.Update(Mathf.Min(delta - acc, timestep));
+                entityManager.Update(Mathf.Min(deltatime - acc, timestep));
                 acc += timestep;
             }
         }

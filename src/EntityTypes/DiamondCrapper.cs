@@ -33,7 +33,7 @@ namespace EntityTypes {
 			entity.Type = LevelData.EntityType.DIAMOND;
 			entity.X = pos.x;
 			entity.Y = pos.y;
-			var g = Instantiator.InstantiateEntity(entity);
+			Instantiator.InstantiateEntity(entity);
 		}
 
 		/// <summary>
