@@ -25,7 +25,7 @@ public class CutscenesDialog : DialogBase {
 			Vector2 pos = firstButton.transform.localPosition;
 			Quaternion rot = firstButton.transform.rotation;
 
-			GameObject button = (GameObject)Instantiate (firstButton.gameObject, pos, rot);
+			GameObject button = Instantiate (firstButton.gameObject, pos, rot);
 			button.transform.SetParent (firstButton.transform.parent, false);
 
 			// i steps by 2, so clones sit 100 units apart: the pair at i=2 goes 100 down, i=4 goes

@@ -139,7 +139,7 @@ public class LevelSelection : MonoBehaviour
 
         mainCameraLevel = cameraMain.GetComponent<LevelSelectionCamera>();
         autoScroll = cameraMain.gameObject.AddComponent<AutoScrollToTargetLevel>();
-        levelSelectionPopupDialog = Instantiate(LevelSelectionPopupPrefab) as GameObject;
+        levelSelectionPopupDialog = Instantiate(LevelSelectionPopupPrefab);
         levelSelectionPopup = levelSelectionPopupDialog.GetComponent<LevelSelectionPopup>();
         levelSelectionPopup.SetCameras(cameraUI, null);
         foreach(Text text in levelSelectionPopup.GetComponentsInChildren<Text>())
@@ -377,7 +377,7 @@ public class LevelSelection : MonoBehaviour
             // Make the lines
             for (int i = 0; i < levels.Count - 1; ++i)
             {
-                var line = Instantiate(linePrefab) as GameObject;
+                var line = Instantiate(linePrefab);
 
                 line.transform.SetParent(lineObjectsParent);
 
@@ -633,7 +633,7 @@ public class LevelSelection : MonoBehaviour
 
 
                                     // We are the previous level to next level.
-                                    var nextLevelTrans = Instantiate(nextLevelPrefab) as Transform;
+                                    var nextLevelTrans = Instantiate(nextLevelPrefab);
                                     nextLevelTrans.SetParent(levelTransform, false);
                                     // The marker tweens in world space over 3 s after 0.35 s, then
                                     // reparents to the target level. It keeps its world position
@@ -682,7 +682,7 @@ public class LevelSelection : MonoBehaviour
                             {
                                 if (levelNo == gameData.GetNextLevel())
                                 {
-                                    var nextLevelTrans = Instantiate(nextLevelPrefab) as Transform;
+                                    var nextLevelTrans = Instantiate(nextLevelPrefab);
                                     nextLevelTrans.SetParent(levelTransform, false);
                                     doneWithNextLevel = true;
                                 }
@@ -698,7 +698,7 @@ public class LevelSelection : MonoBehaviour
                     {
                         var trans = levels[levels.Count - 1];
 
-                        var nextLevelTrans = Instantiate(nextLevelPrefab) as Transform;
+                        var nextLevelTrans = Instantiate(nextLevelPrefab);
                         nextLevelTrans.SetParent(trans.transform, false);
                         doneWithNextLevel = true;
                         if (transitionToNextLevel)
@@ -1366,7 +1366,7 @@ public class LevelSelection : MonoBehaviour
         {
             // A new no-energy dialog is created each time. The reference is cleared when it fades
             // out.
-            noEnergyDialog = Instantiate(NoEnergyDialogPrefab) as GameObject;
+            noEnergyDialog = Instantiate(NoEnergyDialogPrefab);
             noEnergy = noEnergyDialog.GetComponent<NoEnergyDialog>();
 
             noEnergy.Setup(cameraUI);
@@ -1398,7 +1398,7 @@ public class LevelSelection : MonoBehaviour
         // The shop dialog is created once and reused after that.
         if (shop == null)
         {
-            var s = Instantiate(BuyDiamondsDialogPrefab) as GameObject;
+            var s = Instantiate(BuyDiamondsDialogPrefab);
             shop = s.GetComponent<BuyDiamondsDialog>();
         }
         shop.SetCamera(cameraUI);
@@ -1407,7 +1407,7 @@ public class LevelSelection : MonoBehaviour
 
     public void UI_AddEnergyButtonPressed()
     {
-        var e = Instantiate(NoEnergyDialogPrefab) as GameObject;
+        var e = Instantiate(NoEnergyDialogPrefab);
         var shopBuy = e.GetComponent<NoEnergyDialog>();
         shopBuy.Setup(cameraUI);
         shopBuy.OnFadeOutComplete += () => Destroy(e);

@@ -16,7 +16,7 @@ public class LicensesController : MonoBehaviour
 
         for (int i = 0; i < licenseFileSplitted.Length; i++)
         {
-            var go = Instantiate(licenseText.gameObject) as GameObject;
+            var go = Instantiate(licenseText.gameObject);
                 go.transform.SetParent(licenseText.transform.parent);
                 go.transform.localScale = Vector3.one;
                 go.transform.localPosition = Vector3.zero;

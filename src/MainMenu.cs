@@ -303,7 +303,7 @@ public class MainMenu : GarvetraBehaviour
 		// than destroyed.
 		if (this.settingsDialog == null)
 		{
-			this.settingsDialog = Instantiate(this.SettingsDialogPrefab) as GameObject;
+			this.settingsDialog = Instantiate(this.SettingsDialogPrefab);
 			this.settingsDialog.SetActive(false);
 
 			this.settingsDialog.GetComponent<SettingsDialog>().OnFadeOutComplete += settingsDialog_OnFadeOutComplete;
@@ -319,7 +319,7 @@ public class MainMenu : GarvetraBehaviour
 	{
 		if (this.minigamesDialog == null)
 		{
-			this.minigamesDialog = Instantiate(this.MinigamesDialogPrefab) as GameObject;
+			this.minigamesDialog = Instantiate(this.MinigamesDialogPrefab);
 			this.minigamesDialog.SetActive(false);
 
 			MinigamesDialog dialog = this.minigamesDialog.GetComponent<MinigamesDialog>();
@@ -397,7 +397,7 @@ public class MainMenu : GarvetraBehaviour
 	{
 		if (this.cutscenesDialog == null)
 		{
-			this.cutscenesDialog = Instantiate(this.CutscenesDialogPrefab) as GameObject;
+			this.cutscenesDialog = Instantiate(this.CutscenesDialogPrefab);
 			this.cutscenesDialog.SetActive(false);
 
 			this.cutscenesDialog.GetComponent<CutscenesDialog>().OnFadeOutComplete += cutscenesDialog_OnFadeOutComplete;

@@ -15,7 +15,7 @@ public class SceneSelector : MonoBehaviour {
     {
         foreach (KeyValuePair<string, string> kvp in TestScenes.SCENES)
         {
-            Transform b = Transform.Instantiate(levelSelectButton) as Transform;
+            Transform b = Transform.Instantiate(levelSelectButton);
             b.SetParent(buttonContainer);
             b.gameObject.GetComponentInChildren<Text>().text = kvp.Key;
 

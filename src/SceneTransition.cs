@@ -74,7 +74,7 @@ public static class SceneTransition {
 
 	private static void addBlockingCanvas(GameObject inst)
 	{
-		var blockingCanvas = GameObject.Instantiate(Resources.Load<GameObject>("SceneTransition/TransitionCanvasEmpty")) as GameObject;
+		var blockingCanvas = GameObject.Instantiate(Resources.Load<GameObject>("SceneTransition/TransitionCanvasEmpty"));
 		blockingCanvas.transform.SetParent(inst.transform);
 		blockingCanvas.transform.SetAsLastSibling();
 		blockingCanvas.name = "SceneTransitionCanvasEmpty";

@@ -141,7 +141,7 @@ public class WheelOfFortune : MonoBehaviour
     {
         if (rewardDialogObject == null)
         {
-            rewardDialogObject = Instantiate(RewardDialogPrefab) as GameObject;
+            rewardDialogObject = Instantiate(RewardDialogPrefab);
             rewardDialog = rewardDialogObject.GetComponent<RewardDialog>();
             rewardDialog.OnHomePressed = RewardDialog_OnHomePressed;
             rewardDialog.SetCamera(CameraUI);
