@@ -1082,8 +1082,8 @@ public class LevelSelection : MonoBehaviour
                         // radius 0.7. Z = j stacks them in depth.
                         var angle = Mathf.Lerp(ANGLE_L, ANGLE_R, (float)j / (float)(friendsTransforms.Count - 1));
                         ft.localPosition = new Vector3(
-                            FIXED_RADIUS * Mathf.Cos(0.017453292f * (angle + 90f)),
-                            FIXED_RADIUS * Mathf.Sin(0.017453292f * (angle + 90f)),
+                            FIXED_RADIUS * Mathf.Cos(Mathf.Deg2Rad * (angle + 90f)),
+                            FIXED_RADIUS * Mathf.Sin(Mathf.Deg2Rad * (angle + 90f)),
                             j);
                     }
                 }
