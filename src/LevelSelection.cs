@@ -547,10 +547,9 @@ public class LevelSelection : MonoBehaviour
                     // at 5000. lastLevelNo ends as the highest level with a transform.
                     for (int i = 0; i < 5000; ++i)
                     {
-                        int levelNoCopy = levelNo;
                         string strLevelName = levelNo.ToString();
 
-                        Transform levelTransform = getLevelTransform(levelNoCopy);
+                        Transform levelTransform = getLevelTransform(levelNo);
                         if (levelTransform != null)
                         {
                             // Remove all children
@@ -746,7 +745,6 @@ public class LevelSelection : MonoBehaviour
         int levelNo = 1;
         for (int i = 0; i < 5000; ++i)
         {
-            int levelNoCopy = levelNo;
             string strLevelName = levelNo.ToString();
 
             GameData_ns.LevelInfoReadOnly level = gameData.GetLevel(strLevelName);

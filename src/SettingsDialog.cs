@@ -193,8 +193,7 @@ public class SettingsDialog : DialogBase
     public void _button_specificLanguageButtonPressed(string language)
     {
         FadeOutLanguagesPanel();
-        string selectedLanguage = language;
-        Garvetra.Unity.Localization.Translator.Instance.SetLanguage(selectedLanguage, true);
+        Garvetra.Unity.Localization.Translator.Instance.SetLanguage(language, true);
     }
 
     public void FadeOutLanguagesPanel()
