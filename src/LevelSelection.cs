@@ -465,17 +465,17 @@ public class LevelSelection : MonoBehaviour
             // The current user's own entry is added even without a cached picture.
             for (int j = 0; j < friendData.Count; ++j)
             {
-                var friendData2 = friendData[j];
-                var levelInfo2 = friendData2.GameData.GetLevel(levelName);
-                if (levelInfo2 != null && levelInfo2.CompletedTotal > 0 && levelInfo2.BestScore != null)
+                var friend = friendData[j];
+                var friendLevelInfo = friend.GameData.GetLevel(levelName);
+                if (friendLevelInfo != null && friendLevelInfo.CompletedTotal > 0 && friendLevelInfo.BestScore != null)
                 {
-                    var texture = FacebookProfilePictureCache.GetPictureFromCache(friendData2.FacebookFriend.PictureURL);
+                    var texture = FacebookProfilePictureCache.GetPictureFromCache(friend.FacebookFriend.PictureURL);
                     if (texture == null)
 					{
 						continue;
 					}
 
-                    levelSelectionPopup.AddFriend(friendData2.FacebookFriend.FirstName, levelInfo2.BestScore.ScoreTotal, levelInfo2.BestScore.Stars, texture, false);
+                    levelSelectionPopup.AddFriend(friend.FacebookFriend.FirstName, friendLevelInfo.BestScore.ScoreTotal, friendLevelInfo.BestScore.Stars, texture, false);
                 }
             }
 
