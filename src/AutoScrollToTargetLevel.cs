@@ -43,12 +43,12 @@ public class AutoScrollToTargetLevel : MonoBehaviour
         float dis = Mathf.Abs(transform.position.y - target.y);
         // The duration is half the square root of the distance, clamped to between 1.01 and 5
         // seconds: 16 units give 2 seconds, 1 unit gives 1.01 and 400 units give 5.
-        float delay = Mathf.Sqrt(dis)*0.5f;
-        delay = Mathf.Clamp(delay, 1.01f, 5.0f);
+        float duration = Mathf.Sqrt(dis)*0.5f;
+        duration = Mathf.Clamp(duration, 1.01f, 5.0f);
 
         _tweener.Kill(false);
 
-        _tweener = transform.DOMoveY(target.y, delay).SetEase(Ease.OutQuad).SetDelay(0.2f).OnComplete(() => _tweener = null);
+        _tweener = transform.DOMoveY(target.y, duration).SetEase(Ease.OutQuad).SetDelay(0.2f).OnComplete(() => _tweener = null);
 
     }
 
