@@ -1344,7 +1344,7 @@ public class LevelSelection : MonoBehaviour
                 // Scale falls off with vertical distance from the reference Y. At diff 0, fix =
                 // 1.15 so the star is about 87% of its target size. At diff 5, fix = 2.3 so it is
                 // about 43%. The +5 keeps fix away from zero.
-                float fix = (float)(diff + 5) * 0.23f;
+                float fix = (diff + 5) * 0.23f;
                 button.starTransform.localScale = button.targetScale * button.overrideScale / fix;
 				// The collider radius shrinks by the same factor as the star, so the tap area
 				// matches the drawn size.
