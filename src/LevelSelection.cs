@@ -139,7 +139,7 @@ public class LevelSelection : MonoBehaviour
 
         mainCameraLevel = cameraMain.GetComponent<LevelSelectionCamera>();
         autoScroll = cameraMain.gameObject.AddComponent<AutoScrollToTargetLevel>();
-        levelSelectionPopupDialog = Instantiate(LevelSelectionPopupPrefab) as GameObject;
+        levelSelectionPopupDialog = Instantiate(LevelSelectionPopupPrefab);
         levelSelectionPopup = levelSelectionPopupDialog.GetComponent<LevelSelectionPopup>();
         levelSelectionPopup.SetCameras(cameraUI, null);
         foreach(Text text in levelSelectionPopup.GetComponentsInChildren<Text>())
@@ -377,7 +377,7 @@ public class LevelSelection : MonoBehaviour
             // Make the lines
             for (int i = 0; i < levels.Count - 1; ++i)
             {
-                var line = Instantiate(linePrefab) as GameObject;
+                var line = Instantiate(linePrefab);
 
                 line.transform.SetParent(lineObjectsParent);
 
@@ -465,17 +465,17 @@ public class LevelSelection : MonoBehaviour
             // The current user's own entry is added even without a cached picture.
             for (int j = 0; j < friendData.Count; ++j)
             {
-                var friendData2 = friendData[j];
-                var levelInfo2 = friendData2.GameData.GetLevel(levelName);
-                if (levelInfo2 != null && levelInfo2.CompletedTotal > 0 && levelInfo2.BestScore != null)
+                var friend = friendData[j];
+                var friendLevelInfo = friend.GameData.GetLevel(levelName);
+                if (friendLevelInfo != null && friendLevelInfo.CompletedTotal > 0 && friendLevelInfo.BestScore != null)
                 {
-                    var texture = FacebookProfilePictureCache.GetPictureFromCache(friendData2.FacebookFriend.PictureURL);
+                    var texture = FacebookProfilePictureCache.GetPictureFromCache(friend.FacebookFriend.PictureURL);
                     if (texture == null)
 					{
 						continue;
 					}
 
-                    levelSelectionPopup.AddFriend(friendData2.FacebookFriend.FirstName, levelInfo2.BestScore.ScoreTotal, levelInfo2.BestScore.Stars, texture, false);
+                    levelSelectionPopup.AddFriend(friend.FacebookFriend.FirstName, friendLevelInfo.BestScore.ScoreTotal, friendLevelInfo.BestScore.Stars, texture, false);
                 }
             }
 
@@ -547,10 +547,9 @@ public class LevelSelection : MonoBehaviour
                     // at 5000. lastLevelNo ends as the highest level with a transform.
                     for (int i = 0; i < 5000; ++i)
                     {
-                        int levelNoCopy = levelNo;
                         string strLevelName = levelNo.ToString();
 
-                        Transform levelTransform = getLevelTransform(levelNoCopy);
+                        Transform levelTransform = getLevelTransform(levelNo);
                         if (levelTransform != null)
                         {
                             // Remove all children
@@ -633,7 +632,7 @@ public class LevelSelection : MonoBehaviour
 
 
                                     // We are the previous level to next level.
-                                    var nextLevelTrans = Instantiate(nextLevelPrefab) as Transform;
+                                    var nextLevelTrans = Instantiate(nextLevelPrefab);
                                     nextLevelTrans.SetParent(levelTransform, false);
                                     // The marker tweens in world space over 3 s after 0.35 s, then
                                     // reparents to the target level. It keeps its world position
@@ -682,7 +681,7 @@ public class LevelSelection : MonoBehaviour
                             {
                                 if (levelNo == gameData.GetNextLevel())
                                 {
-                                    var nextLevelTrans = Instantiate(nextLevelPrefab) as Transform;
+                                    var nextLevelTrans = Instantiate(nextLevelPrefab);
                                     nextLevelTrans.SetParent(levelTransform, false);
                                     doneWithNextLevel = true;
                                 }
@@ -698,7 +697,7 @@ public class LevelSelection : MonoBehaviour
                     {
                         var trans = levels[levels.Count - 1];
 
-                        var nextLevelTrans = Instantiate(nextLevelPrefab) as Transform;
+                        var nextLevelTrans = Instantiate(nextLevelPrefab);
                         nextLevelTrans.SetParent(trans.transform, false);
                         doneWithNextLevel = true;
                         if (transitionToNextLevel)
@@ -746,7 +745,6 @@ public class LevelSelection : MonoBehaviour
         int levelNo = 1;
         for (int i = 0; i < 5000; ++i)
         {
-            int levelNoCopy = levelNo;
             string strLevelName = levelNo.ToString();
 
             GameData_ns.LevelInfoReadOnly level = gameData.GetLevel(strLevelName);
@@ -1082,8 +1080,8 @@ public class LevelSelection : MonoBehaviour
                         // radius 0.7. Z = j stacks them in depth.
                         var angle = Mathf.Lerp(ANGLE_L, ANGLE_R, (float)j / (float)(friendsTransforms.Count - 1));
                         ft.localPosition = new Vector3(
-                            FIXED_RADIUS * Mathf.Cos(0.017453292f * (angle + 90f)),
-                            FIXED_RADIUS * Mathf.Sin(0.017453292f * (angle + 90f)),
+                            FIXED_RADIUS * Mathf.Cos(Mathf.Deg2Rad * (angle + 90f)),
+                            FIXED_RADIUS * Mathf.Sin(Mathf.Deg2Rad * (angle + 90f)),
                             j);
                     }
                 }
@@ -1346,7 +1344,7 @@ public class LevelSelection : MonoBehaviour
                 // Scale falls off with vertical distance from the reference Y. At diff 0, fix =
                 // 1.15 so the star is about 87% of its target size. At diff 5, fix = 2.3 so it is
                 // about 43%. The +5 keeps fix away from zero.
-                float fix = (float)(diff + 5) * 0.23f;
+                float fix = (diff + 5) * 0.23f;
                 button.starTransform.localScale = button.targetScale * button.overrideScale / fix;
 				// The collider radius shrinks by the same factor as the star, so the tap area
 				// matches the drawn size.
@@ -1366,7 +1364,7 @@ public class LevelSelection : MonoBehaviour
         {
             // A new no-energy dialog is created each time. The reference is cleared when it fades
             // out.
-            noEnergyDialog = Instantiate(NoEnergyDialogPrefab) as GameObject;
+            noEnergyDialog = Instantiate(NoEnergyDialogPrefab);
             noEnergy = noEnergyDialog.GetComponent<NoEnergyDialog>();
 
             noEnergy.Setup(cameraUI);
@@ -1398,7 +1396,7 @@ public class LevelSelection : MonoBehaviour
         // The shop dialog is created once and reused after that.
         if (shop == null)
         {
-            var s = Instantiate(BuyDiamondsDialogPrefab) as GameObject;
+            var s = Instantiate(BuyDiamondsDialogPrefab);
             shop = s.GetComponent<BuyDiamondsDialog>();
         }
         shop.SetCamera(cameraUI);
@@ -1407,7 +1405,7 @@ public class LevelSelection : MonoBehaviour
 
     public void UI_AddEnergyButtonPressed()
     {
-        var e = Instantiate(NoEnergyDialogPrefab) as GameObject;
+        var e = Instantiate(NoEnergyDialogPrefab);
         var shopBuy = e.GetComponent<NoEnergyDialog>();
         shopBuy.Setup(cameraUI);
         shopBuy.OnFadeOutComplete += () => Destroy(e);
