@@ -25,7 +25,7 @@ public class ColorableView : EntityViewBehaviour
 	void Awake()
 	{
 		// Done in Awake so the sprite exists before a partner's Start calls Colorize on this view.
-		sprite = ((GameObject)Instantiate(OverlayPrefab, transform.position, transform.rotation)).GetComponent<tk2dSprite>();
+		sprite = Instantiate(OverlayPrefab, transform.position, transform.rotation).GetComponent<tk2dSprite>();
 		sprite.transform.SetParent(transform);
 		sprite.transform.localPosition = Vector3.zero + offset;
 		sprite.transform.localRotation = Quaternion.identity;

@@ -34,7 +34,7 @@ public class Fireworks : GarvetraBehaviour
 		RunAfter(Random.Range(0.5f, 2f), () => {
 			// Each copy schedules another from the same base pos, so the show keeps repeating
 			// while the objects last.
-			GameObject o = (GameObject) Instantiate(fireworkPrefab, pos + new Vector3(Random.Range(-2f, 2f), Random.Range(-1f, 6f), 0f), Quaternion.identity);
+			GameObject o = Instantiate(fireworkPrefab, pos + new Vector3(Random.Range(-2f, 2f), Random.Range(-1f, 6f), 0f), Quaternion.identity);
 			o.GetComponent<Fireworks>().Play(fireworkPrefab, pos);
 			Destroy(gameObject, 2f);
 		});

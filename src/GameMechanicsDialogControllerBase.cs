@@ -26,7 +26,7 @@ public abstract class GameMechanicsDialogControllerBase : MonoBehaviour
         where T : GameMechanicsDialogControllerBase
     {
         //Instantiate
-		GameObject go = (GameObject)Instantiate(gameMechanicsDialogPrefab.gameObject);
+		GameObject go = Instantiate(gameMechanicsDialogPrefab.gameObject);
         // The controller is added at run time, so Start runs a frame later, once dialog is already
         // set.
         T controller = go.AddComponent<T>();

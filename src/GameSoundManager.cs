@@ -84,12 +84,12 @@ public class GameSoundManager : MonoBehaviour
 
         if (entityObject.EntityData.Type == LevelData.EntityType.CHARACTER)
         {
-            ((Entity)entityObject.Entity as EntityTypes.Character).GetComponent<RollingComponent>().OnRollStartRequested +=
+            (entityObject.Entity as EntityTypes.Character).GetComponent<RollingComponent>().OnRollStartRequested +=
                 char_OnRollStartRequested;
-            ((Entity)entityObject.Entity as EntityTypes.Character).GetComponent<RollingComponent>().OnStartedMove += char_OnStartedMove;
-            ((Entity)entityObject.Entity as EntityTypes.Character).GetComponent<RollingComponent>().OnStoppedMove += char_OnStoppedMove;
-            ((Entity)entityObject.Entity as EntityTypes.Character).OnWin += char_OnWin;
-            ((Entity)entityObject.Entity as EntityTypes.Character).OnDie += char_OnDie;
+            (entityObject.Entity as EntityTypes.Character).GetComponent<RollingComponent>().OnStartedMove += char_OnStartedMove;
+            (entityObject.Entity as EntityTypes.Character).GetComponent<RollingComponent>().OnStoppedMove += char_OnStoppedMove;
+            (entityObject.Entity as EntityTypes.Character).OnWin += char_OnWin;
+            (entityObject.Entity as EntityTypes.Character).OnDie += char_OnDie;
         }
     }
 

@@ -34,7 +34,7 @@ public class IconSpawner : GarvetraBehaviourSingleton<IconSpawner> {
         screenSpacePos = iconCamera.ScreenToWorldPoint(screenSpacePos);
         screenSpacePos.z = 0;
 
-        GameObject go = Instantiate(effectPrefab, screenSpacePos, Quaternion.identity) as GameObject;
+        GameObject go = Instantiate(effectPrefab, screenSpacePos, Quaternion.identity);
         go.transform.localScale = Vector3.one;
 
         go.SetLayerRecursively(iconlayer);
@@ -76,7 +76,7 @@ public class IconSpawner : GarvetraBehaviourSingleton<IconSpawner> {
 
             for (int i = 0; i < count; i++)
             {
-                GameObject go = Instantiate(icon, from, Quaternion.AngleAxis(UnityEngine.Random.Range(-MaxRotation, MaxRotation), Vector3.forward)) as GameObject;
+                GameObject go = Instantiate(icon, from, Quaternion.AngleAxis(UnityEngine.Random.Range(-MaxRotation, MaxRotation), Vector3.forward));
                 go.SetLayerRecursively(iconlayer);
                 go.transform.SetParent(iconSpawnerCanvas.transform);
 

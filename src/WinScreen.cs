@@ -96,10 +96,10 @@ public class WinScreen : Garvetra.Unity.GarvetraBehaviour
         };
 
         //  Instantiating particles
-        collisionPartices = (GameObject)Instantiate(CollisionParticles, Vector3.zero, Quaternion.identity);
+        collisionPartices = Instantiate(CollisionParticles, Vector3.zero, Quaternion.identity);
         // The particle objects are made once here and stay hidden until the ribbon has slid in.
         collisionPartices.SetActive(false);
-        fireworks = (GameObject)Instantiate(FireworksPrefab, Vector3.zero, Quaternion.identity);
+        fireworks = Instantiate(FireworksPrefab, Vector3.zero, Quaternion.identity);
         fireworks.SetActive(false);
     }
 
