@@ -11,8 +11,8 @@ public class CameraFitWidth : MonoBehaviour {
   void Start() {
     Camera camera = GetComponent<Camera>();
     float width = GetComponent<BoxCollider2D>().bounds.size.x;
-    float aspectRatio = camera.orthographicSize*2;
-    float aspectRatioWidth = aspectRatio * camera.aspect;
-    camera.orthographicSize *= (width / aspectRatioWidth);
+    float viewHeight = camera.orthographicSize*2;
+    float viewWidth = viewHeight * camera.aspect;
+    camera.orthographicSize *= (width / viewWidth);
   }
 }
