@@ -47,13 +47,13 @@ public class GameAudioMixerGroupsData : ScriptableObject {
     }
 
     public static void Transition(AudioMixerSnapshot snapshot, float time) {
-        AudioMixerSnapshot mixer = null;
-        mixer = Instance.MasterMixer.FindSnapshot(snapshot.name);
-        _transition(mixer, time);
-        mixer = Instance.MusicMixer.FindSnapshot(snapshot.name);
-        _transition(mixer, time);
-        mixer = Instance.SFXMixer.FindSnapshot(snapshot.name);
-        _transition(mixer, time);
+        AudioMixerSnapshot mixerSnapshot = null;
+        mixerSnapshot = Instance.MasterMixer.FindSnapshot(snapshot.name);
+        _transition(mixerSnapshot, time);
+        mixerSnapshot = Instance.MusicMixer.FindSnapshot(snapshot.name);
+        _transition(mixerSnapshot, time);
+        mixerSnapshot = Instance.SFXMixer.FindSnapshot(snapshot.name);
+        _transition(mixerSnapshot, time);
     }
 
     private static void _transition(AudioMixerSnapshot snapshot, float time) {
