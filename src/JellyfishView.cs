@@ -37,9 +37,9 @@ public class JellyfishView : EntityViewBehaviour {
       character = (Character)characterList[0];
 
 		jellyfishAnimator = transform.Find("anim").GetComponent<Animator>();
-		var st= transform.Find("anim").Find("body");
-		leftEyeAnimator = st.Find("lefteye").GetComponent<Animator>();
-		rightEyeAnimator = st.Find("righteye").GetComponent<Animator>();
+		var body= transform.Find("anim").Find("body");
+		leftEyeAnimator = body.Find("lefteye").GetComponent<Animator>();
+		rightEyeAnimator = body.Find("righteye").GetComponent<Animator>();
     if (jellyfish != null)
     {
       jellyfish.OnAttack += jellyfish_OnAttack;
