@@ -55,11 +55,11 @@ internal class  EntityView : EntityViewBehaviour
     {
       var checkMapPos = new MapPosition(pos);
       // always check first the above, because the sorting order magic works for entities above the roller
-      var ents = entity.WorldView.GetEntities(checkMapPos.Advance(MapDirection.UP));
-      var ents2 = entity.WorldView.GetEntities(checkMapPos);
-      for (int i = 0; i < ents.Count; i++)
+      var entitiesAbove = entity.WorldView.GetEntities(checkMapPos.Advance(MapDirection.UP));
+      var entitiesHere = entity.WorldView.GetEntities(checkMapPos);
+      for (int i = 0; i < entitiesAbove.Count; i++)
       {
-        var e = ents[i];
+        var e = entitiesAbove[i];
         if (e != entity)
         {
           if (e is Tunnel || e is Pipe)
@@ -67,9 +67,9 @@ internal class  EntityView : EntityViewBehaviour
         }
       }
 
-      for (int i = 0; i < ents2.Count; i++)
+      for (int i = 0; i < entitiesHere.Count; i++)
       {
-        var e = ents2[i];
+        var e = entitiesHere[i];
         if (e != entity)
         {
           if (e is Tunnel || e is Pipe)
@@ -78,10 +78,10 @@ internal class  EntityView : EntityViewBehaviour
       }
     }
 
-    float f = Mathf.Floor(pos.y + stackOffset);
-    // Lower rows (smaller f) get a larger negative z offset, so rows nearer the bottom are drawn
+    float row = Mathf.Floor(pos.y + stackOffset);
+    // Lower rows (smaller row) get a larger negative z offset, so rows nearer the bottom are drawn
     // in front.
-    float zPos = ZDepth * AnimationOffset - (gridTool.GridHeight - f) * (AnimationOffset + 0.1f);
+    float zPos = ZDepth * AnimationOffset - (gridTool.GridHeight - row) * (AnimationOffset + 0.1f);
 
     transform.position = gridTool.GetGridPos(pos.x + OffsetX, pos.y + OffsetY + OffsetY_local).vec3(zPos);
 	}
