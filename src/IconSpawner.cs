@@ -102,8 +102,7 @@ public class IconSpawner : GarvetraBehaviourSingleton<IconSpawner> {
         var camera = canvas.worldCamera;
         if (camera != null)
         {
-            var screenSpacePos = GetScreenSpacePos(camera, rectTrans);
-            return screenSpacePos;
+            return GetScreenSpacePos(camera, rectTrans);
         }
         else
         {
