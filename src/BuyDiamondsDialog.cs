@@ -155,15 +155,15 @@ public class BuyDiamondsDialog : DialogBase
     {
         HeyzapAds.Instance.ShowRewarded(
             () => {
-                string textureString = Translator.Instance.GetText("NOTIFICATION_VIDEO_SKIPPED");
-                NotificationManager.Instance.DisplayNotification(textureString, null);
+                string notificationText = Translator.Instance.GetText("NOTIFICATION_VIDEO_SKIPPED");
+                NotificationManager.Instance.DisplayNotification(notificationText, null);
             }, 
             () => {
                 // The shown amount and the granted amount are separate literals and must be kept
                 // equal.
                 int amount = 10;
-                string textureString = Translator.T("DIAMONDSDIALOG_WATCH_VIDEO_COMPLETE", amount);
-                NotificationManager.Instance.DisplayNotification(textureString, null);
+                string notificationText = Translator.T("DIAMONDSDIALOG_WATCH_VIDEO_COMPLETE", amount);
+                NotificationManager.Instance.DisplayNotification(notificationText, null);
 
                 GameDataService.Instance.EarnedExtraDiamonds(10);
             }
