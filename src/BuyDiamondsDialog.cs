@@ -159,13 +159,12 @@ public class BuyDiamondsDialog : DialogBase
                 NotificationManager.Instance.DisplayNotification(notificationText, null);
             }, 
             () => {
-                // The shown amount and the granted amount are separate literals and must be kept
-                // equal.
+                // The same amount is shown and granted.
                 int amount = 10;
                 string notificationText = Translator.T("DIAMONDSDIALOG_WATCH_VIDEO_COMPLETE", amount);
                 NotificationManager.Instance.DisplayNotification(notificationText, null);
 
-                GameDataService.Instance.EarnedExtraDiamonds(10);
+                GameDataService.Instance.EarnedExtraDiamonds(amount);
             }
         );
     }
