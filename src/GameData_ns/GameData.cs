@@ -260,20 +260,20 @@ public class GameData
 		ret.Add("WheelLastSpinTime", new JSONValue(WheelLastSpinTime.ToFileTimeUtc().ToString()));
 		
 		JSONArray unlockedSolutionsArray = new JSONArray();
-		foreach(string saveName in UnlockedSolutions) {
-			unlockedSolutionsArray.Add(new JSONValue(saveName));
+		foreach(string levelName in UnlockedSolutions) {
+			unlockedSolutionsArray.Add(new JSONValue(levelName));
 		}
 		ret.Add("UnlockedSolutions", unlockedSolutionsArray);
 		
 		JSONObject achievementsObject = new JSONObject();
-		foreach(string saveName in Achievements.Keys) {
-			achievementsObject.Add(saveName, new JSONValue(Achievements[saveName]));
+		foreach(string achievementId in Achievements.Keys) {
+			achievementsObject.Add(achievementId, new JSONValue(Achievements[achievementId]));
 		}
 		ret.Add("Achievements", achievementsObject);
 		
 		JSONObject scoresObject = new JSONObject();
-		foreach(string saveName in Scores.Keys) {
-			scoresObject.Add(saveName, new JSONValue(Scores[saveName]));
+		foreach(string scoreId in Scores.Keys) {
+			scoresObject.Add(scoreId, new JSONValue(Scores[scoreId]));
 		}
 		ret.Add("Scores", scoresObject);
 	
