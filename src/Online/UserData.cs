@@ -379,8 +379,7 @@ public static class UserData
 		                        // the server's version and then uploaded, so the next SetData
 		                        // sends a version the server knows.
 		                        GameData serverData = GameData.DeserializeJSON(resp.UserData);
-		                        GameData localData = LastSyncGameData;
-		                        GameDataService.Instance.Merge(localData, serverData);
+		                        GameDataService.Instance.Merge(LastSyncGameData, serverData);
 								 
 		                        SetLastSync(GameDataService.Data, resp.Version);
 
