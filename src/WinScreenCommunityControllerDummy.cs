@@ -32,8 +32,8 @@ public class WinScreenCommunityControllerDummy : MonoBehaviour
                     GameObject.Find("Camera FX").GetComponent<Camera>());
                 
                 var yourStarCount = 2;
-                var yourCoinCount = 1;
-                var yourCollectibles = 1;
+                var yourTime = 1;
+                var yourMoveCount = 1;
 
                 winScreen.OnMainMenuClicked = () =>
                 {
@@ -46,7 +46,7 @@ public class WinScreenCommunityControllerDummy : MonoBehaviour
                 };
 
                 // The last argument is passed as 7.
-                winScreen.Display(yourStarCount, yourCoinCount, yourCollectibles, 7);
+                winScreen.Display(yourStarCount, yourTime, yourMoveCount, 7);
                     
                 break;
             case WinOrLose.lose:
