@@ -40,7 +40,7 @@ public class ChubbyDriftGroundPoller : MonoBehaviour
 
 	void AddNewTile(bool generateStuff)
 	{
-		GameObject obj = (GameObject)Instantiate(ground, new Vector3(0, _currentOffsetMulitplier*yoffset, 0), Quaternion.identity);
+		GameObject obj = Instantiate(ground, new Vector3(0, _currentOffsetMulitplier*yoffset, 0), Quaternion.identity);
 		_grounds.Add(obj);
 		obj.transform.SetParent(this.transform);
 		ChubbyDriftGround groundScript = obj.GetComponent<ChubbyDriftGround>();

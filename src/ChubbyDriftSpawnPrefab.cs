@@ -9,7 +9,7 @@ public class ChubbyDriftSpawnPrefab : MonoBehaviour
 	{
 		// Offset toward the camera by 0.25 on z so the spawned sprite draws in front of its
 		// anchor.
-		GameObject obj = (GameObject)Instantiate(Prefab, transform.position + new Vector3(0,0, -0.25f), transform.rotation);
+		GameObject obj = Instantiate(Prefab, transform.position + new Vector3(0,0, -0.25f), transform.rotation);
 		obj.transform.SetParent(this.transform);
 		tk2dSprite spr = obj.GetComponent<tk2dSprite>();
 		if(spr != null)

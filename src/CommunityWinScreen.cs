@@ -84,10 +84,10 @@ public class CommunityWinScreen : GarvetraBehaviour
 			}
 		};
 
-		collisionPartices = (GameObject) Instantiate(CollisionParticles, Vector3.zero, Quaternion.identity);
+		collisionPartices = Instantiate(CollisionParticles, Vector3.zero, Quaternion.identity);
 		collisionPartices.SetActive(false);
 
-		fireworks = (GameObject) Instantiate(FireworksPrefab, Vector3.zero, Quaternion.identity);
+		fireworks = Instantiate(FireworksPrefab, Vector3.zero, Quaternion.identity);
 		fireworks.SetActive(false);
 	}
 

@@ -91,14 +91,14 @@ public class EndlessCarGround : MonoBehaviour
 
 			for (int wallSlots = 0; wallSlots < _wallSlots.Count; ++wallSlots) 
 			{
-				GameObject wallObject = (GameObject)Instantiate(obstacle, 
+				GameObject wallObject = Instantiate(obstacle, 
 				                                                _positions[i * 6 + _wallSlots[wallSlots]] + transform.position + _initOffset,
 				                                                Quaternion.Euler(-45, 0, 0));
 				wallObject.transform.SetParent(transform);
 			    wallObject.GetComponentInChildren<tk2dSprite>().HACK_FixBoundsProblem();
 			}
 
-			GameObject pickup = (GameObject)Instantiate(diamond, 
+			GameObject pickup = Instantiate(diamond, 
 			                                            _positions[i * 6 + _freeSlots[0]] + transform.position + _initOffset,
 			                                            Quaternion.Euler(-45, 0, 0));
 			pickup.transform.SetParent(transform);
@@ -110,7 +110,7 @@ public class EndlessCarGround : MonoBehaviour
 			// Upper bound exclusive, so rnd is 0 to 2, one of the three lanes of the row above the
 			// wall row.
 			int rnd = UnityEngine.Random.Range(0,3);
-			GameObject pickup = (GameObject)Instantiate(diamond, 
+			GameObject pickup = Instantiate(diamond, 
 			                                            _positions[i * 6 + 3 + rnd] + transform.position + _initOffset,
 			                                            Quaternion.Euler(-45, 0, 0));
 			pickup.transform.SetParent(transform);

@@ -44,7 +44,7 @@ public class EndlessCarGroundGenerator : MonoBehaviour {
 
     private void AddNewTile(bool generateObstacles)
     {
-        GameObject go = (GameObject) Instantiate(groundPrefab, transform.position+ new Vector3(0, (offsetMultiplier*_yOffset), 0), Quaternion.identity);
+        GameObject go = Instantiate(groundPrefab, transform.position+ new Vector3(0, (offsetMultiplier*_yOffset), 0), Quaternion.identity);
         go.transform.SetParent(transform);
         EndlessCarGround ground = go.AddComponent<EndlessCarGround>();
         ground.obstacle = obstaclePrefab;

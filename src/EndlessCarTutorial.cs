@@ -10,7 +10,7 @@ public class EndlessCarTutorial : MonoBehaviour {
     {
         // The overlay is stretched to fill the child named Canvas; zero offsets with 0 to 1
         // anchors make it cover the whole parent.
-        tutorial = Instantiate(tutorialPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+        tutorial = Instantiate(tutorialPrefab, Vector3.zero, Quaternion.identity);
         tutorial.transform.SetParent(transform.Find("Canvas"));
         RectTransform rt = tutorial.GetComponent<RectTransform>();
         rt.anchorMin = Vector2.zero;

@@ -119,7 +119,7 @@ public class LevelSelectionPopup : DialogBase
 
     public RectTransform AddFriend(string name, int score, int stars, Texture2D picture, bool isMe)
     {
-        var entry = (Instantiate(FriendEntryPrefab) as GameObject).GetComponent<RectTransform>();
+        var entry = Instantiate(FriendEntryPrefab).GetComponent<RectTransform>();
         entry.SetParent(FriendsContent, false);
 
         setChildText(entry, "Name", name);

@@ -39,7 +39,7 @@ public class MiniGameBackgroundInstantiator : MonoBehaviour {
 		// the pools, so their size limits how many rows can be active at once.
 		for (int i = 0; i < this.backgroundLeftPool.Capacity; i++)
 		{
-			GameObject bg = GameObject.Instantiate(this.BackgroundPrefabLeft) as GameObject;
+			GameObject bg = GameObject.Instantiate(this.BackgroundPrefabLeft);
 			bg.transform.SetParent(transform, false);
 
 			bg.SetActive(false);
@@ -49,7 +49,7 @@ public class MiniGameBackgroundInstantiator : MonoBehaviour {
 
 		for (int i = 0; i < this.backgroundRightPool.Capacity; i++)
 		{
-			GameObject bg = GameObject.Instantiate(this.BackgroundPrefabRight) as GameObject;
+			GameObject bg = GameObject.Instantiate(this.BackgroundPrefabRight);
 			bg.transform.SetParent(transform, false);
 
 			bg.SetActive(false);

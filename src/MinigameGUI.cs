@@ -28,7 +28,7 @@ public class MinigameGUI : MonoBehaviour
 		// to count.
 		bool doubledEarnings = false;
 
-		GameObject winCanvas = Instantiate(WinScreen) as GameObject;
+		GameObject winCanvas = Instantiate(WinScreen);
 		winCanvas.transform.SetParent(transform);
 		RectTransform rt = winCanvas.GetComponent<RectTransform>();
 		rt.anchoredPosition3D = Vector3.zero;

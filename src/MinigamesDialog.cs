@@ -163,7 +163,7 @@ public class MinigamesDialog : DialogBase
 
 	private void displayNoEnergyDialog()
 	{
-		GameObject noEnergyDialogObject = Instantiate(NoEnergyDialogPrefab) as GameObject;
+		GameObject noEnergyDialogObject = Instantiate(NoEnergyDialogPrefab);
 		NoEnergyDialog noEnergyDialog = noEnergyDialogObject.GetComponent<NoEnergyDialog>();
 		noEnergyDialog.Setup(CameraUI);
 		noEnergyDialog.FadeIn();

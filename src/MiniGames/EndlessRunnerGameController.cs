@@ -585,7 +585,7 @@ namespace MiniGames
             var rot = particles.transform.rotation;
             // Each pickup clones the particles template at the diamond, under the same parent, and
             // destroys the clone after the system's duration.
-            var newParticles = (GameObject)Instantiate(particles, pos, rot);
+            var newParticles = Instantiate(particles, pos, rot);
             newParticles.transform.SetParent(particles.transform.parent);
             newParticles.SetActive(true);
             Destroy(newParticles, newParticles.GetComponent<ParticleSystem>().duration);
